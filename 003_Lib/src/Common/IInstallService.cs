@@ -1,0 +1,10 @@
+namespace Lib.Common
+{
+    /// <summary>
+    /// Tasks run on install.
+    /// </summary>
+    public interface IInstallService
+    {
+        void RunInstallationTasks();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lib.Common.Provisioning
+{
+    public enum AccountStatus
+    {
+        ACTIVE, SUSPENDED
+    }
+}
