@@ -7,6 +7,7 @@ namespace Lib.Common
     public enum CallStatus
     {
         CONNECTED = 0,
+        TALKING = CONNECTED,
         IDLE = 1,
         HOLD = 2,
         HELD = 3,

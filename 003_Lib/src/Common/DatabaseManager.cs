@@ -33,7 +33,7 @@ namespace Lib.Common
 
 		public int CreateTable<T>(){
 			lock (locker) {
-				return connection.CreateTable<T>();
+				return (int)connection.CreateTable<T>();
 			}
 		}
 

@@ -48,6 +48,14 @@ namespace Lib.Common
             return phonenumber;
         }
 
+        /// <summary>
+        /// Digits, '+', '*' and '#' only, besides the ( ) - _ that StripPhonenumber removes.
+        /// </summary>
+        public static bool IsValidPhonenumber(string phonenumber)
+        {
+            return Regex.IsMatch(phonenumber, "^[0-9+*#()_-]+$");
+        }
+
         public static string PhoneNumberToMSISDN(string number)
         {
             // Only numbers starting with "04" are converted. For example, "0470 12 34 56" becomes

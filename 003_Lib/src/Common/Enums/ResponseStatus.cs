@@ -6,6 +6,7 @@ namespace Lib.Common.Enums
     public enum ResponseStatus
     {
         SUCCESS,
+        OK = SUCCESS,
         FAIL,
         TIMEOUT,
         EXCEPTION,

@@ -6,8 +6,6 @@ using Lib.Common.Provisioning;
 using Lib.Common.DMS;
 using System.Threading;
 using Lib.Common.Contracts;
-using Lib.Common.Data.Models;
-using Lib.Common.Diagnostics;
 using Lib.Common.Enums;
 using Lib.Common.Calling;
 
@@ -138,7 +136,7 @@ namespace Lib.Common.Provisioning
             {
                 // On an HTTP failure the Status stays as the HTTP status, and FixedLandLines is
                 // left null rather than empty.
-                if (response.HttpStatus == HttpStatus.SUCCESS) {
+                if (response.HttpStatus == ResponseStatus.SUCCESS) {
                     result.ErrorDescription = response.DMSResponse.GetAcknowledgement().ErrorDescription;
                     result.ErrorCode = response.DMSResponse.GetAcknowledgement().ErrorCode;
                     if (response.DMSResponse.GetAcknowledgement().Result == "SUCCESS") {
@@ -219,7 +217,7 @@ namespace Lib.Common.Provisioning
 			result.Status = response.HttpStatus;
 			result.StatusCode = response.StatusCode;
 
-            if (response.HttpStatus == HttpStatus.SUCCESS)
+            if (response.HttpStatus == ResponseStatus.SUCCESS)
             {
                 result.ErrorDescription = response.DMSResponse.GetAcknowledgement().ErrorDescription;
                 result.ErrorCode = response.DMSResponse.GetAcknowledgement().ErrorCode;
@@ -255,7 +253,7 @@ namespace Lib.Common.Provisioning
             result.Status = response.HttpStatus;
             result.StatusCode = response.StatusCode;
 
-			if (response.HttpStatus == HttpStatus.SUCCESS) {
+			if (response.HttpStatus == ResponseStatus.SUCCESS) {
 				result.ErrorDescription = response.DMSResponse.GetAcknowledgement ().ErrorDescription;
 				result.ErrorCode = response.DMSResponse.GetAcknowledgement ().ErrorCode;
 
@@ -357,7 +355,7 @@ namespace Lib.Common.Provisioning
 			result.StatusCode = response.StatusCode;
 
 			Logger.Writeline ("Received bindfixednumber httpstatus: " + response.HttpStatus);
-			if (response.HttpStatus == HttpStatus.SUCCESS) {
+			if (response.HttpStatus == ResponseStatus.SUCCESS) {
 				Logger.Writeline ("Received bindfixednumber status: " + response.DMSResponse.GetAcknowledgement ().Result + "/" + response.DMSResponse.GetAcknowledgement ().ErrorCode + "/" + response.DMSResponse.GetAcknowledgement ().ErrorDescription);
 				result.ErrorDescription = response.DMSResponse.GetAcknowledgement ().ErrorDescription;
 				result.ErrorCode = response.DMSResponse.GetAcknowledgement ().ErrorCode;
@@ -399,7 +397,7 @@ namespace Lib.Common.Provisioning
             result.Status = response.HttpStatus;
             result.StatusCode = response.StatusCode;
 
-            if (response.HttpStatus == HttpStatus.SUCCESS)
+            if (response.HttpStatus == ResponseStatus.SUCCESS)
             {
                 result.ErrorDescription = response.DMSResponse.GetAcknowledgement().ErrorDescription;
                 result.ErrorCode = response.DMSResponse.GetAcknowledgement().ErrorCode;
@@ -488,7 +486,7 @@ namespace Lib.Common.Provisioning
 			Logger.Writeline ("Received smsCode httpstatus: " + response.HttpStatus);
 			// On an HTTP failure the result keeps the raw HTTP status and carries no error code or
 			// description.
-			if (response.HttpStatus == HttpStatus.SUCCESS) {
+			if (response.HttpStatus == ResponseStatus.SUCCESS) {
 				result.ErrorDescription = response.DMSResponse.GetAcknowledgement().ErrorDescription;
 				result.ErrorCode = response.DMSResponse.GetAcknowledgement().ErrorCode;
 				Logger.Writeline ("Received smsCode status: " + response.DMSResponse.GetAcknowledgement ().Result + "/" + response.DMSResponse.GetAcknowledgement().ErrorCode);
@@ -521,7 +519,7 @@ namespace Lib.Common.Provisioning
             result.StatusCode = response.StatusCode;
 
             Logger.Writeline ("Received specialNumberlist httpstatus: " + response.HttpStatus);
-            if (response.HttpStatus == HttpStatus.SUCCESS)
+            if (response.HttpStatus == ResponseStatus.SUCCESS)
             {
                 result.ErrorDescription = response.DMSResponse.GetAcknowledgement().ErrorDescription;
                 result.ErrorCode = response.DMSResponse.GetAcknowledgement().ErrorCode;
@@ -558,7 +556,7 @@ namespace Lib.Common.Provisioning
             result.StatusCode = response.StatusCode;
 
             Logger.Writeline ("Received checkdevice httpstatus: " + response.HttpStatus);
-            if (response.HttpStatus == HttpStatus.SUCCESS)
+            if (response.HttpStatus == ResponseStatus.SUCCESS)
             {
                 result.ErrorDescription = response.DMSResponse.GetAcknowledgement().ErrorDescription;
                 result.ErrorCode = response.DMSResponse.GetAcknowledgement().ErrorCode;
@@ -596,7 +594,7 @@ namespace Lib.Common.Provisioning
 
 		private void HandleTermsAndConditionsResult(DMSHTTPResponse<DMSResponse> response)
 		{
-			if (response.HttpStatus == HttpStatus.SUCCESS) {
+			if (response.HttpStatus == ResponseStatus.SUCCESS) {
 				Logger.Writeline ("Received new Terms and conditions");
 				// The callback gets the raw response text on success and null on any HTTP failure.
 				// The acknowledgement is not inspected.
@@ -623,7 +621,7 @@ namespace Lib.Common.Provisioning
         private void HandleReportQoSInformationResult(DMSHTTPResponse<DMSResponse> response)
         {
             Console.WriteLine("Received reportqosinformation httpstatus: " + response.HttpStatus);
-            if (response.HttpStatus == HttpStatus.SUCCESS)
+            if (response.HttpStatus == ResponseStatus.SUCCESS)
             {
                 // True means only that the HTTP request succeeded. The DMS acknowledgement is
                 // logged after the callback runs and never affects the result.

@@ -1,4 +1,3 @@
-using Lib.Common.Constants;
 using Lib.Common.Contracts;
 using Lib.Common.Helpers;
 using Lib.Common.Login;
