@@ -25,7 +25,7 @@ namespace App.Droid.Activities.Provisioning
         /// Only redirects on this host over https are treated as carrying an authorization code;
         /// changing it also changes which redirects are intercepted.
         /// </summary>
-        private const string AuthorizeUrl = "https://dms.example/comserver/oauth2.0/authorize";
+        private static string AuthorizeUrl => Lib.Common.Settings.Constants.AuthorizeUrl;
 
         public WebView Webview { get; private set; }
 

@@ -6,8 +6,6 @@ namespace Lib.Common.Helpers
 {
     public static class OAuthHelper
     {
-        private const string _publicKey = "-----BEGIN PUBLIC KEY-----\r\nMIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCB3rfnLVjtDb82oyHmU+wCNSAYB4kCMSyGitx43sv1ZLxd8lbogvffAwMw/BYDFSL3NHAu3WKEjuNMI2DiNU7Q2GLfrrXywrbRWPkK4d6t57VskoYOC/Ig1Kvptq/7/jOavLnAN1W88bnbjtZrXvRjjz/9BuwLLzbkdPtanIXSOwIDAQAB\r\n-----END PUBLIC KEY-----";
-
         public static OAuthToken IsValidDMAccessToken(string json)
         {
             try
@@ -25,7 +23,7 @@ namespace Lib.Common.Helpers
         {
             try
             {
-                var jwTokenString = JosePCL.Jwt.Decode(token.DMAccessToken, PublicKey.Load(_publicKey));
+                var jwTokenString = JosePCL.Jwt.Decode(token.DMAccessToken, PublicKey.Load(Settings.Constants.OAuthPublicKey));
                 JWToken jwToken = JsonConvert.DeserializeObject<JWToken>(jwTokenString);
                 return jwToken;
            } catch (Exception) {

@@ -17,7 +17,6 @@ namespace Lib.Common.Login
 
     public class SSOLoginService : ISSOLoginService
     {
-        private const string AlnotiaSSOUrl = "https://sso.example/sso/ext/signon.do";
         private const int Timeout = 5000;
 
         public void Login(string username, string password, Action<SSOLoginResponse> callback)
@@ -26,7 +25,7 @@ namespace Lib.Common.Login
 
             ThreadPool.QueueUserWorkItem(x =>
             { 
-                var httpWebRequest = WebRequest.Create(AlnotiaSSOUrl);
+                var httpWebRequest = WebRequest.Create(Constants.AlnotiaSSOUrl);
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                 httpWebRequest.Method = "POST";
                 httpWebRequest.Timeout = Timeout;

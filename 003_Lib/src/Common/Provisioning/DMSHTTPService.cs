@@ -24,7 +24,7 @@ namespace Lib.Common.Provisioning
     public class DMSHTTPService : IDMSHTTPService
     {
         private ITalbetorService talbetorService;
-        private string GalvorioDMSUrl = "https://dms.example/comserver/API/V1/AppServices.svc/";
+        private string GalvorioDMSUrl = Settings.Constants.GalvorioDMSUrl;
         private int Timeout = 15000;
 
         public DMSHTTPService()

@@ -15,27 +15,31 @@ namespace Lib.Common.Settings
         public static string EvaluateCallQuality = "EvaluateCallQuality";
         public static string AlnotiaCustomerServiceURL = "AlnotiaCustomerServiceURL";
         public static string AppVersionNumber = "AppVersionNumber";
-        public static string UrlToPing = "http://www.google.com";
+        public static string UrlToPing = Env("UrlToPing", "http://www.google.com");
         public static string UrlToPingIOS = "www.google.com";
-        public static string CaptivePortalUrl = "http://www.google.com";
+        public static string CaptivePortalUrl = Env("CaptivePortalUrl", "http://www.google.com");
         /// <summary>
         /// Endpoint expected to answer HTTP 204 with an empty body; any other reply signals that a
         /// captive portal intercepted the request.
         /// </summary>
-        public static string CaptivePortalTestUrl = "http://clients3.google.com/generate_204";
-        public static string SSOAppId = "YOUR_SSO_APP_ID";        
+        public static string CaptivePortalTestUrl = Env("CaptivePortalTestUrl", "http://clients3.google.com/generate_204");
+        public static string GalvorioDMSUrl = Env("GalvorioDMSUrl", "https://dms.example/comserver/API/V1/AppServices.svc/");
+        public static string AuthorizeUrl = Env("AuthorizeUrl", "https://dms.example/comserver/oauth2.0/authorize");
+        public static string OAuthPublicKey = Env("OAuthPublicKey", "-----BEGIN PUBLIC KEY-----\r\nMIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCB3rfnLVjtDb82oyHmU+wCNSAYB4kCMSyGitx43sv1ZLxd8lbogvffAwMw/BYDFSL3NHAu3WKEjuNMI2DiNU7Q2GLfrrXywrbRWPkK4d6t57VskoYOC/Ig1Kvptq/7/jOavLnAN1W88bnbjtZrXvRjjz/9BuwLLzbkdPtanIXSOwIDAQAB\r\n-----END PUBLIC KEY-----");
+        public static string AlnotiaSSOUrl = Env("AlnotiaSSOUrl", "https://sso.example/sso/ext/signon.do");
+        public static string SSOAppId = Env("SSOAppId", "YOUR_SSO_APP_ID");        
         public static string STUNServerAddress = "stun-main.example";
         public static string STUNServerTestbed = "stun-test.example";
         /// <summary>
         /// Site1 holds the same host as STUNServerAddress, so changing one without the other makes
         /// them diverge.
         /// </summary>
-        public static string STUNServerSite1 = "stun-main.example";
-        public static string STUNServerSite2 = "stun-backup.example";
+        public static string STUNServerSite1 = Env("STUNServerSite1", "stun-main.example");
+        public static string STUNServerSite2 = Env("STUNServerSite2", "stun-backup.example");
         /// <summary>
         /// One port shared by every STUN host listed above.
         /// </summary>
-        public static int STUNServerPort = 10002;
+        public static int STUNServerPort = int.Parse(Env("STUNServerPort", "10002"));
         public static int InactiveLogoutTreshold = 30;
 
         /// <summary>
@@ -68,9 +72,9 @@ namespace Lib.Common.Settings
         /// IV and keys are kept as strings here; their encoding and required length depend on the
         /// code that turns them into cipher input.
         /// </summary>
-        public static string GalvorioAESIVString = "YOUR_GALVORIO_AES_IV";
-        public static string GalvorioAESKeyString = "YOUR_GALVORIO_AES_KEY";
-        public static string LocalAESKeyString = "YOUR_LOCAL_AES_KEY";
+        public static string GalvorioAESIVString = Env("GalvorioAESIVString", "YOUR_GALVORIO_AES_IV");
+        public static string GalvorioAESKeyString = Env("GalvorioAESKeyString", "YOUR_GALVORIO_AES_KEY");
+        public static string LocalAESKeyString = Env("LocalAESKeyString", "YOUR_LOCAL_AES_KEY");
 
         /// <summary>
         /// NL and EN help addresses point to the same page; only FR differs.
@@ -94,5 +98,14 @@ namespace Lib.Common.Settings
         /// Empty array, so no device model currently matches this list.
         /// </summary>
         public static string[] SamsungIPv6WorkaroundModels = new string[] { };
+
+        /// <summary>
+        /// Server addresses and deployment secrets take the environment variable of the field's
+        /// name when it is set.
+        /// </summary>
+        private static string Env(string name, string value)
+        {
+            return System.Environment.GetEnvironmentVariable(name) ?? value;
+        }
     }
 }
