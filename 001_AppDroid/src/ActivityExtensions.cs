@@ -43,7 +43,7 @@ namespace App.Droid
             button.SetBackgroundDrawable(context.Resources.GetDrawable(Resource.Drawable.button_round));
         }
 
-        public static Drawable CreateErrorIcon(Context context)
+        public static Drawable CreateErrorIcon(this Context context)
         {
             //Boundaries required for text widgets
             Drawable errorIcon = context.Resources.GetDrawable(Resource.Drawable.error);
@@ -56,7 +56,7 @@ namespace App.Droid
         /// <summary>
         /// Opens the URL with whatever app handles ACTION_VIEW for it.
         /// </summary>
-        public static void OpenWebPage(string url, Context context)
+        public static void OpenWebPage(this string url, Context context)
         {
             Android.Net.Uri uri = Android.Net.Uri.Parse(url);
 

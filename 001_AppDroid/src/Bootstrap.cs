@@ -116,14 +116,14 @@ namespace App.Droid
 
 		    // Everything in this block applies only when the mock DMS is selected; with the real
 		    // implementation only the service URL and terms default are set.
-		    if (MockBehavior.DMSImplementation == DMSImplementation.Mock)
+		    if (MockBehavior.DMSImplementation == DMSImplementation.MOCK)
 		    {
 		        talbetorService.PrivateIV = "0123456789ABCDEF";
 		        talbetorService.PrivatePassphrasePart = "ABCDEF0123456789";
 
 		        // With the insufficient provisioning flow the credentials are blanked and
 		        // provisioning is forced, so the provisioning screens run.
-		        if (MockBehavior.Flow == Flow.InsufficientProvisioning)
+		        if (MockBehavior.Flow == Flow.PROVISIONING)
 		        {
 		            talbetorService.ImsAccount = ""; //Empty mobilenumber so the app is unprovisioned	
                     talbetorService.ImsPassword = "";
@@ -152,23 +152,23 @@ namespace App.Droid
 		/// </summary>
 		static void MockProvisioningBehavior()
 		{
-			MockBehavior.Flow = Flow.InsufficientProvisioning;
-			MockBehavior.SSOLoginResponseStatus = Lib.Common.Login.SSOLoginResponseStatus.Successful;
-			MockBehavior.LinkDeviceResponseStatus = Lib.Common.Enums.ResponseStatus.Success;
+			MockBehavior.Flow = Flow.PROVISIONING;
+			MockBehavior.SSOLoginResponseStatus = Lib.Common.Login.SSOLoginResponseStatus.SUCCESSFUL;
+			MockBehavior.LinkDeviceResponseStatus = Lib.Common.Enums.ResponseStatus.SUCCESS;
 			MockBehavior.LinkDeviceResponseErrorCode = "WRONG_CODE";
 			MockBehavior.TermsAndConditionsVersion = "2.0";
             // This single value picks mock or live implementations for the three services
             // registered below.
-            MockBehavior.DMSImplementation = DMSImplementation.Real;
-			MockBehavior.LogStatusResponse = LogStatus.Activated;
+            MockBehavior.DMSImplementation = DMSImplementation.REAL;
+			MockBehavior.LogStatusResponse = LogStatus.SUCCESS;
 			MockBehavior.HasFreePhoneEurope = true;
-			MockBehavior.StunCheckQuality = NetworkQuality.Real;
+			MockBehavior.StunCheckQuality = NetworkQuality.GOOD;
 			MockBehavior.SipCause = 0;
 		    MockBehavior.UpdateAvailable = true;
 		    MockBehavior.UpdateUrl = "http://www.test.com";
 		    MockBehavior.ForceUpdate = true;
 
-			if (MockBehavior.DMSImplementation == DMSImplementation.Mock)
+			if (MockBehavior.DMSImplementation == DMSImplementation.MOCK)
 			{
 				// MockSSOLoginService, MockDMSService, MockStunCheckerService
                 IoC.Current.Register<ISSOLoginService, MockSSOLoginService>();

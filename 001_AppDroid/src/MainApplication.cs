@@ -22,7 +22,7 @@ namespace App.Droid
 	/// <summary>
 	/// Resizing is turned off, so the app is not run in multi-window resized mode.
 	/// </summary>
-	[Application(Label = "Talbetor", ResizeableActivity = false)]
+	[Application(Label = "Talbetor", ResizeableActivity = false, Theme = "@style/AppTheme")]
 	public class MainApplication : GalvorioRCSApplication
 	{
 		protected MainApplication(IntPtr javaReference, JniHandleOwnership transfer)

@@ -134,13 +134,13 @@ namespace App.Droid.Adapters
             // call.
             switch (recentCall.Type)
             {
-                case CallType.MissedCall:
+                case CallType.MISSED:
                     viewHolder.Type.SetImageResource(Resource.Drawable.ic_calllog_missedcall);
                     break;
-                case CallType.IncomingCall:
+                case CallType.INCOMING:
                     viewHolder.Type.SetImageResource(Resource.Drawable.ic_calllog_incomingcall);
                     break;
-                case CallType.OutgoingCall:
+                case CallType.OUTGOING:
                     viewHolder.Type.SetImageResource(Resource.Drawable.ic_calllog_outgoingcall);
                     break;
             }

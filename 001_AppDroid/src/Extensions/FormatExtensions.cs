@@ -98,7 +98,7 @@ namespace App.Droid.Extensions
             return yesterdayOrTodayString + " " + time;
         }
 
-        public static string FormatTimeInToLocalizedString(TimeSpan time)
+        public static string FormatTimeInToLocalizedString(this TimeSpan time)
         {
             // Hours are folded into minutes, so 1h05m07s shows as 65:07.
             return String.Format("{0:00}:{1:00}", time.Hours * 60 + time.Minutes, time.Seconds);

@@ -192,7 +192,7 @@ namespace App.Droid.Fragments
 
         void ChangeTextColor(string text)
         {
-            if (callService.CheckNumberColor(text) == NumberColor.Red)
+            if (callService.CheckNumberColor(text) == NumberColor.RED)
             {
                 callEditText.SetTextColor(Android.Graphics.Color.Red);
                 return;

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Lib.Common;
 using Lib.Common.Contracts;
-using Lib.Common.Database;
 using System;
 using Fragment = Android.Support.V4.App.Fragment;
 

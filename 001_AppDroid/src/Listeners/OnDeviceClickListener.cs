@@ -22,7 +22,7 @@ namespace App.Droid.Listeners
             {
                 // Fire and forget: the click returns at once and the result of the unlink is not
                 // observed.
-                service.UnlinkDevice(device).ConfigureAwait(false);
+                service.UnlinkDevice(device);
             }
         }
     }

@@ -2,8 +2,6 @@ using Android.App;
 using Android.Content;
 using Android.Media;
 using App.Droid.Activities.MainApplication;
-using Lib.Common.Factories;
-using Lib.Common.Services;
 using Lib.Droid;
 using System;
 

@@ -20,44 +20,44 @@ namespace App.Droid.Utilities
             // Values not listed leave the label, colour and visibility unchanged.
             switch (qualityStatus)
             {
-                case NetworkQuality.Bad:
+                case NetworkQuality.BAD:
                     qualityLabel.Text = context.Resources.GetString(Resource.String.CallQuality_Bad);
                     qualityIcon.Visibility = ViewStates.Visible;
                     qualityIconBackground.SetColor((int)Color.Red);
                     ChangeCallButtonStatus(callButton, true);
                     break;
 
-                case NetworkQuality.Average:
+                case NetworkQuality.MEDIOCRE:
                     qualityLabel.Text = context.Resources.GetString(Resource.String.CallQuality_Average);                    
                     qualityIconBackground.SetColor((int)Color.Orange);
                     qualityIcon.Visibility = ViewStates.Visible;
                     ChangeCallButtonStatus(callButton, true);
                     break;
 
-                case NetworkQuality.Good:
+                case NetworkQuality.GOOD:
                     qualityLabel.Text = context.Resources.GetString(Resource.String.CallQuality_Good);                    
                     qualityIconBackground.SetColor((int)Color.Green);
                     qualityIcon.Visibility = ViewStates.Visible;
                     ChangeCallButtonStatus(callButton, true);
                     break;
 
-                case NetworkQuality.NoConfidence:
+                case NetworkQuality.UNKNOWN:
                     qualityLabel.Text = context.Resources.GetString(Resource.String.CallQuality_NoConfidence);
                     qualityIconBackground.SetColor((int)Color.White);
                     qualityIcon.Visibility = ViewStates.Visible;
                     ChangeCallButtonStatus(callButton, true);
                     break;
 
-                case NetworkQuality.Unsuitable:
+                case NetworkQuality.UDP_BLOCKED:
                     qualityLabel.Text = context.Resources.GetString(Resource.String.CallQuality_NotSuitable);
                     qualityIconBackground.SetColor((int)Color.White);
                     qualityIcon.Visibility = ViewStates.Visible;
                     ChangeCallButtonStatus(callButton, true);
                     break;
 
-                case NetworkQuality.LostNetwork:
+                case NetworkQuality.NO_CONNECTION:
                 // No network information hides the dot but keeps its space (Invisible, not Gone).
-                case NetworkQuality.None:
+                case NetworkQuality.NOT_CONNECTED:
                     qualityLabel.Text = "";
                     qualityIcon.Visibility = ViewStates.Invisible;
                     // Every branch passes true, so the disabled call image is never shown from

@@ -2,7 +2,6 @@ using System;
 
 using Android.Views;
 using Android.Widget;
-using Lib.Common.Models;
 
 namespace App.Droid.ViewHolders
 {

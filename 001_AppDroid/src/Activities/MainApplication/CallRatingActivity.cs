@@ -40,11 +40,11 @@ namespace App.Droid.Activities.MainApplication
 
         private void RegisterClickHandlers()
         {
-            fiveStars.Click += (a, c) => RateCall(CallRating.FiveStars);
-            fourStars.Click += (a, c) => RateCall(CallRating.FourStars);
-            threeStars.Click += (a, c) => RateCall(CallRating.ThreeStars);
-            twoStars.Click += (a, c) => RateCall(CallRating.TwoStars);
-            oneStar.Click += (a, c) => RateCall(CallRating.OneStars);
+            fiveStars.Click += (a, c) => RateCall(CallRating.FIVE);
+            fourStars.Click += (a, c) => RateCall(CallRating.FOUR);
+            threeStars.Click += (a, c) => RateCall(CallRating.THREE);
+            twoStars.Click += (a, c) => RateCall(CallRating.TWO);
+            oneStar.Click += (a, c) => RateCall(CallRating.ONE);
             closeButton.Click += OnCloseButtonClick;
         }
         /// <summary>
@@ -62,7 +62,7 @@ namespace App.Droid.Activities.MainApplication
         /// </summary>
         private void OnCloseButtonClick(object sender, System.EventArgs e)
         {
-            callService.RateCall(CallRating.NoRating);
+            callService.RateCall(CallRating.NO_RATING);
             Finish();
         }
 

@@ -181,39 +181,36 @@ namespace App.Droid.Activities.MainApplication
             // Statuses not listed here leave the label unchanged.
             switch (response.CurrentStatus)
             {
-                case CallStatus.Setup:
+                case CallStatus.CONNECTING:
                     statusLabelView.Text = Resources.GetString(Resource.String.txt_call_setup);
                     return;
-                case CallStatus.Disconnected:
+                case CallStatus.IDLE:
                     Cleanup();
                     return;
-                case CallStatus.Hold:
+                case CallStatus.HOLD:
                     SetupHoldIndicator();
                     statusLabelView.Text = GetString(Resource.String.txt_call_hold);
                     return;
-                case CallStatus.Calling:
+                case CallStatus.ALERTING:
                     statusLabelView.Text = GetString(Resource.String.txt_call_alerting);
                     return;
-                case CallStatus.Queued:
+                case CallStatus.OUTGOING:
                     statusLabelView.Text = GetString(Resource.String.txt_call_queued);
                     return;
-                case CallStatus.Incoming:
+                case CallStatus.INCOMING:
                     statusLabelView.Text = GetString(Resource.String.txt_call_incoming);
                     return;
-                case CallStatus.Connected:
+                case CallStatus.CONNECTED:
                     statusLabelView.Text = Resources.GetString(Resource.String.txt_call_connected);
                     // Keypad, hold and handover start disabled and are only switched on once the
                     // call connects.
                     EnableWhenCallStatusConnected();
                     SetupHoldIndicator();
                     return;
-                case CallStatus.MissedCall:
-                    statusLabelView.Text = GetString(Resource.String.txt_call_missed);
-                    return;
-                case CallStatus.Failed:
+                case CallStatus.UNKNOWN:
                     statusLabelView.Text = GetString(Resource.String.txt_call_disconnected);
                     return;
-                case CallStatus.Replaced:
+                case CallStatus.FORWARDED:
                     statusLabelView.Text = GetString(Resource.String.txt_call_disconnected);
                     return;
             }

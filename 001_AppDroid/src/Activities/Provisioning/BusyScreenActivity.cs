@@ -9,7 +9,6 @@ using Lib.Common;
 using Lib.Common.Provisioning;
 using Lib.Droid;
 using Android.Webkit;
-using App.Droid.Helpers;
 using App.Droid.Activities.Shared;
 
 namespace App.Droid.Activities.Provisioning

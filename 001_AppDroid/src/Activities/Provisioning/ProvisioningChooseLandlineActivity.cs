@@ -126,12 +126,12 @@ namespace App.Droid.Activities.Provisioning
             {
                 // GetChildAt counts visible rows, so this position matches only while the list is
                 // not scrolled; a null view here throws.
-                var currentSlotTextView = landLineListView.GetChildAt(selectedPosition).FindViewById<TextView>(Resource.Id.numberTextView);
+                var currentSlotTextView = landLineListView.GetChildAt(selectedPosition).FindViewById<TextView>(Resource.Id.landLine_Available);
                 currentSlotTextView.SetTextColor(this.Resources.GetColorStateList(Resource.Color.clr_orange));
 
                 if (this.previousPosition != -1)
                 {
-                    var previousSlotTextView = landLineListView.GetChildAt(previousPosition).FindViewById<TextView>(Resource.Id.numberTextView);
+                    var previousSlotTextView = landLineListView.GetChildAt(previousPosition).FindViewById<TextView>(Resource.Id.landLine_Available);
                     previousSlotTextView.SetTextColor(this.Resources.GetColorStateList(Resource.Color.primary_text_color));
                 }
 

@@ -212,7 +212,7 @@ namespace App.Droid.Activities.Provisioning
         private void ShowInvalidCodeInputIndicator()
         {
             this.codeEditView.SetTextColor(Android.Graphics.Color.Red);
-            this.codeEditView.SetError(GetString(Resource.String.generic_input_not_valid), CreateErrorIcon());
+            this.codeEditView.SetError(GetString(Resource.String.generic_input_not_valid), this.CreateErrorIcon());
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace App.Droid.Activities.Provisioning
         {
             if (!this.validUsername && !this.usernameEditText.HasFocus)
             {
-                this.usernameEditText.SetError(GetString(Resource.String.mandatory_field_not_specified), CreateErrorIcon());
+                this.usernameEditText.SetError(GetString(Resource.String.mandatory_field_not_specified), this.CreateErrorIcon());
             }
             else
             {
@@ -195,7 +195,7 @@ namespace App.Droid.Activities.Provisioning
         {
             if (!this.validPassword && !this.passwordEditText.HasFocus)
             {
-                this.passwordEditText.SetError(GetString(Resource.String.mandatory_field_not_specified), CreateErrorIcon());
+                this.passwordEditText.SetError(GetString(Resource.String.mandatory_field_not_specified), this.CreateErrorIcon());
             }
             else
             {
@@ -393,7 +393,7 @@ namespace App.Droid.Activities.Provisioning
             {
                 this.formatLabelView.Visibility = ViewStates.Visible;
                 this.phonenumberEditText.SetTextColor(Android.Graphics.Color.Red);
-                this.phonenumberEditText.SetError(this.Resources.GetString(Resource.String.provisioning_ssologin_field_mobilenumber_error), CreateErrorIcon());
+                this.phonenumberEditText.SetError(this.Resources.GetString(Resource.String.provisioning_ssologin_field_mobilenumber_error), this.CreateErrorIcon());
             }
         }
 

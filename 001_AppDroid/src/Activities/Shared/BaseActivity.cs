@@ -12,10 +12,8 @@ using Android.Webkit;
 using Android.Support.V7.App;
 using Calligraphy;
 using Lib.Common.Provisioning;
-using Lib.Common.Exceptions;
 using static Android.Support.V7.App.AlertDialog;
 using App.Droid.Activities.Provisioning;
-using App.Droid.Dialog;
 
 namespace App.Droid.Activities.Shared
 {
@@ -50,7 +48,7 @@ namespace App.Droid.Activities.Shared
 
             if (!AppDirector.Initialized)
             {
-                MainApplication.Initialize();
+                App.Droid.MainApplication.Initialize();
             }
 
             IProvisioningService provisioningService = IoC.Current.Resolve<IProvisioningService>();

@@ -161,7 +161,7 @@ namespace App.Droid.Activities.MainApplication.Menu
 			progressBar.Visibility = ViewStates.Visible;
 			// The quality check needs a successful SDK login; otherwise the row shows a cross with
 			// a message, and no handler is registered.
-			if (loginService.SDKLoginStatus != LoginCallbackStatus.Success)
+			if (loginService.SDKLoginStatus != LoginCallbackStatus.CONNECTED)
 			{
 				networkQualityImageView.SetImageDrawable(Resources.GetDrawable(2130837620));
 				networkQualityImageView.Visibility = ViewStates.Visible;
@@ -183,7 +183,7 @@ namespace App.Droid.Activities.MainApplication.Menu
 			// Quality updates are ignored unless a check is pending and the reading is known, so
 			// only the first known result after StartQualityCheck is shown; later updates from the
 			// same check change nothing.
-			if (!waitingForQualityCheck || quality == NetworkQuality.Unknown)
+			if (!waitingForQualityCheck || quality == NetworkQuality.UNKNOWN)
 			{
 				return;
 			}
@@ -199,19 +199,19 @@ namespace App.Droid.Activities.MainApplication.Menu
 				int messageId;
 				switch (quality)
 				{
-					case NetworkQuality.Bad:
+					case NetworkQuality.BAD:
 						drawableId = 2130837620;
 						messageId = 2131231000;
 						break;
-					case NetworkQuality.Poor:
+					case NetworkQuality.UDP_BLOCKED:
 						drawableId = 2130837620;
 						messageId = 2131231016;
 						break;
-					case NetworkQuality.Average:
+					case NetworkQuality.MEDIOCRE:
 						drawableId = 2130837620;
 						messageId = 2131230817;
 						break;
-					case NetworkQuality.Good:
+					case NetworkQuality.GOOD:
 						drawableId = 2130837626;
 						messageId = 2131230959;
 						break;
