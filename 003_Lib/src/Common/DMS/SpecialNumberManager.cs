@@ -108,7 +108,7 @@ namespace Lib.Common.DMS
 /// </summary>
 private void SpecialNumberListUpdated(SpecialNumberResponse response)
 {
-    if (response.Status == ResponseStatus.OK)
+    if (response.Status == ResponseStatus.OK && response.SpecialNumbers != null)
     {
         SaveSpecialNumbers(response.SpecialNumbers);
         // The version is read again at this point rather than passed along, so it reflects the DM

@@ -21,7 +21,7 @@ namespace Lib.Common.Login
 
         public void Login(string username, string password, Action<SSOLoginResponse> callback)
         {
-            var ssoLoginResponse = new SSOLoginResponse();
+            var ssoLoginResponse = new SSOLoginResponse { Status = SSOLoginResponseStatus.GENERIC_ERROR, ErrorCode = 1198 };
 
             ThreadPool.QueueUserWorkItem(x =>
             { 
