@@ -65,14 +65,3 @@ namespace Android.App
         }
     }
 }
-
-namespace Android.OS
-{
-    public sealed partial class Looper
-    {
-        // TODO(core): a count of the messages posted to this looper, so the device can tell when the app has gone quiet.
-        static readonly System.Reflection.FieldInfo sequenceField = typeof(Looper).GetField("sequence", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-
-        internal long Processed => (long)sequenceField.GetValue(this);
-    }
-}
