@@ -84,6 +84,18 @@ namespace Java.Interop
             }
         }
 
+        // A handle for a Java-side object of the given Java class (so a peer made for it is of that class's binding).
+        public static IntPtr NewHandle(object target, string className)
+        {
+            var handle = NewHandle(target);
+            lock (gate)
+            {
+                if (entries.TryGetValue(handle, out var e))
+                    e.ClassName = className;
+            }
+            return handle;
+        }
+
         // The object a handle names: a string, a Java-side object or a managed object; null for 0 or a freed handle.
         public static object Resolve(IntPtr handle)
         {
@@ -132,9 +144,48 @@ namespace Java.Interop
                         return (Java.Lang.Object)s;
                 }
             }
-            // A Java object seen by .NET for the first time: wrap it in a new peer of the asked type.
+            // A Java object seen by .NET for the first time: wrap it in a new peer of its class's binding
+            // (the managed type registered for the Java class), or else of the asked type.
+            var bound = BindingOf(ClassOf(handle));
+            if (bound != null && type.IsAssignableFrom(bound))
+                type = bound;
             return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
                 new object[] { handle, Android.Runtime.JniHandleOwnership.DoNotTransfer }, null);
+        }
+
+        static readonly Dictionary<string, Type> bindings = new Dictionary<string, Type>();
+
+        // The managed type whose [Register] names the Java class (searched in the loaded assemblies).
+        static Type BindingOf(string className)
+        {
+            if (className == null)
+                return null;
+            lock (bindings)
+            {
+                if (bindings.TryGetValue(className, out var known))
+                    return known;
+            }
+            Type found = null;
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic || assembly.GetName().Name.StartsWith("System", StringComparison.Ordinal))
+                    continue;
+                Type[] types;
+                try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var t in types)
+                {
+                    if (t != null && t.GetCustomAttribute<Android.Runtime.RegisterAttribute>(false)?.Name == className)
+                        found = t;
+                }
+                if (found != null)
+                    break;
+            }
+            if (found != null)
+            {
+                lock (bindings)
+                    bindings[className] = found;
+            }
+            return found;
         }
 
         internal static string ClassOf(IntPtr handle)

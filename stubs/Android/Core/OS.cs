@@ -32,6 +32,12 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread.CurrentThread == Thread;
 
+        // The number of messages ever posted to this looper (the device tells from it when the app has gone quiet).
+        internal long Processed
+        {
+            get { lock (queue) return sequence; }
+        }
+
         // An exception a posted action let escape (the app would crash); when nothing listens it is written to stderr.
         public static event Action<Exception> UncaughtException;
 
