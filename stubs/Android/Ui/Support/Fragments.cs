@@ -607,3 +607,11 @@ namespace Android.Support.V7.App
         }
     }
 }
+
+namespace Android.Support.V7.AppCompat
+{
+    /// <summary>The support library's own resources (the app names its ids through its own Resource class).</summary>
+    public sealed partial class Resource
+    {
+    }
+}

@@ -530,3 +530,19 @@ namespace Android.Text
     {
     }
 }
+
+namespace Android.Text.Format
+{
+    public static partial class DateUtils
+    {
+        public const long DayInMillis = 86400000;
+
+        /// <summary>The time relative to now, in whole days: "Today", "Yesterday", "Tomorrow", "N days ago", "In N days".</summary>
+        public static string GetRelativeTimeSpanString(long time, long now, long minResolution)
+        {
+            var epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            long days = (long)(epoch.AddMilliseconds(now).ToLocalTime().Date - epoch.AddMilliseconds(time).ToLocalTime().Date).TotalDays;
+            return days == 0 ? "Today" : days == 1 ? "Yesterday" : days == -1 ? "Tomorrow" : days > 0 ? days + " days ago" : "In " + (-days) + " days";
+        }
+    }
+}
