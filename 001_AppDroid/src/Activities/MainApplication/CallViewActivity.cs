@@ -613,7 +613,7 @@ namespace App.Droid.Activities.MainApplication
             Cleanup();
             base.OnDestroy();
         }
-        public override bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent e)
+        public override bool OnKeyUp([Android.Runtime.GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
             // Physical keyboard input is echoed only when it matches the allowed-character
             // pattern. The key event still goes on to the base class.
