@@ -9,7 +9,6 @@ using Lib.Common;
 using Android.Media;
 using Lib.Common.Contracts;
 using Lib.Common.Settings;
-using Lib.Common.Utilities;
 
 namespace Lib.Droid
 {

@@ -7,7 +7,6 @@ using Android.Support.V4.App;
 using Android.OS;
 using Lib.Common;
 using Lib.Common.Enums;
-using Lib.Common.Models;
 using Lib.Droid.Models;
 using Lib.Common.Contracts;
 using Android.Telephony;
