@@ -367,9 +367,8 @@ namespace Android.App
                     Context.StartService(Intent);
                     break;
                 default:
-                    // Context.StartActivity belongs to the UI half of the stand-in.
-                    var intent = new Intent(Intent).AddFlags(ActivityFlags.NewTask);
-                    Context.GetType().GetMethod("StartActivity", new[] { typeof(Intent) }).Invoke(Context, new object[] { intent });
+                    foreach (var intent in Intents)
+                        Context.StartActivity(new Intent(intent).AddFlags(ActivityFlags.NewTask));
                     break;
             }
         }

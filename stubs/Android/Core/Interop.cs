@@ -4,6 +4,7 @@
 // each JNI call is routed by Java class name and "name.signature" to the handler registered in JavaSide.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -59,6 +60,12 @@ namespace Java.Interop
             {
                 var handle = new IntPtr(Interlocked.Increment(ref last));
                 entries[handle] = entry;
+                // Now and then drop the handles of managed objects that are gone.
+                if (((long)handle & 0x1FFF) == 0)
+                {
+                    foreach (var dead in entries.Where(kv => kv.Value.Target == null && kv.Value.Weak != null && !kv.Value.Weak.IsAlive).Select(kv => kv.Key).ToList())
+                        entries.Remove(dead);
+                }
                 return handle;
             }
         }
