@@ -290,7 +290,7 @@ namespace Android.Content.Res
             return new ColorStateList(GetColor(id));
         }
 
-        /// <summary>A blank drawable (the art is not drawn); a colour resource gives a ColorDrawable of that colour.</summary>
+        /// <summary>A blank drawable (the art is not drawn); a shape gives a GradientDrawable, a colour resource a ColorDrawable.</summary>
         public Drawable GetDrawable(int id)
         {
             var name = AndroidStub.ResourceTable.Name(id);
@@ -302,7 +302,10 @@ namespace Android.Content.Res
             {
                 throw new NotFoundException("Drawable resource ID #0x" + id.ToString("x"));
             }
-            return new Drawable { ResourceName = name.Name };
+            var file = AndroidStub.ResourceTable.File("drawable", name.Name);
+            var drawable = file.EndsWith(".xml") && System.Xml.Linq.XDocument.Load(file).Root.Name.LocalName == "shape" ? new GradientDrawable() : new Drawable();
+            drawable.ResourceName = name.Name;
+            return drawable;
         }
 
         public Drawable GetDrawable(int id, Theme theme)

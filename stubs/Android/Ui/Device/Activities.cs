@@ -29,9 +29,20 @@ namespace AndroidStub
             Looper.MainLooper.Send(action);
         }
 
-        /// <summary>Waits until the main thread has had nothing to do for a quiet spell (work on other threads may still
-        /// post to it), or until the limit.</summary>
-        public static void WaitIdle(int quietMillis = 300, int limitMillis = 10000)
+        /// <summary>Web pages loading (their requests run without a thread of their own).</summary>
+        internal static int Loading;
+
+        /// <summary>Thread-pool threads at work (the app's requests and polls run on them), besides the caller.</summary>
+        static int Busy()
+        {
+            ThreadPool.GetMaxThreads(out var max, out _);
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            return max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+        }
+
+        /// <summary>Waits until the app has been quiet for a spell: nothing run on the main thread, no thread-pool work,
+        /// no page loading; or until the limit.</summary>
+        public static void WaitIdle(int quietMillis = 300, int limitMillis = 15000)
         {
             var end = Environment.TickCount64 + limitMillis;
             long quietSince = Environment.TickCount64;
@@ -40,7 +51,7 @@ namespace AndroidStub
             {
                 Looper.MainLooper.WaitIdle((int)Math.Max(1, end - Environment.TickCount64));
                 long processed = Looper.MainLooper.Processed;
-                if (processed != seen)
+                if (processed != seen || Busy() > 0 || Volatile.Read(ref Loading) > 0)
                 {
                     seen = processed;
                     quietSince = Environment.TickCount64;

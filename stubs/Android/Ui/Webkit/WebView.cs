@@ -9,6 +9,7 @@ using System.Net;
 using System.Net.Http;
 using System.Security.Authentication;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Graphics;
@@ -96,7 +97,18 @@ namespace Android.Webkit
                 }
                 client.OnPageStarted(this, url, null);
                 chrome.OnProgressChanged(this, 10);
-                Task.Run(() => Fetch(load, url, post));
+                Interlocked.Increment(ref AndroidStub.MainThread.Loading);
+                Task.Run(async () =>
+                {
+                    try
+                    {
+                        await Fetch(load, url, post);
+                    }
+                    finally
+                    {
+                        Interlocked.Decrement(ref AndroidStub.MainThread.Loading);
+                    }
+                });
             });
         }
 
