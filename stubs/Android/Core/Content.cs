@@ -22,7 +22,10 @@ namespace Android.Content
 
         protected Context() { }
 
-        protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            BindSelf();
+        }
 
         public virtual Context ApplicationContext => Application.Context;
 

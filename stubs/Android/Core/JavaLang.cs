@@ -26,6 +26,13 @@ namespace Java.Lang
 
         public IntPtr Handle => handle;
 
+        // Made without a Java object (e.g. an app class the device builds through its JNI constructor): it is its own Java side.
+        internal void BindSelf()
+        {
+            if (handle == IntPtr.Zero)
+                SetHandle(JavaSide.NewHandle(this), JniHandleOwnership.DoNotTransfer);
+        }
+
         public virtual JniPeerMembers JniPeerMembers => null;
 
         protected virtual IntPtr ThresholdClass => IntPtr.Zero;
