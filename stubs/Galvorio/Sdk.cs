@@ -22,6 +22,8 @@ namespace GalvorioStub
 
         /// <summary>The IMS account logged in, null when logged out.</summary>
         public static string LoggedInAccount { get; internal set; }
+        /// <summary>The last call placed (its Muted, SipCause...).</summary>
+        public static Com.Galvorio.Rcs.Call.CallSession LastCall { get; internal set; }
         /// <summary>Every DTMF digit sent in a call, in order.</summary>
         public static List<string> SentDtmf { get; } = new List<string>();
         /// <summary>Audio route chosen with SwitchSpeakerTo (1 speaker, 3 earpiece, 0 none yet).</summary>

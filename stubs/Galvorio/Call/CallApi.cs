@@ -31,6 +31,7 @@ namespace Com.Galvorio.Rcs.Call
         public static CallSession InitiateAudioCall(string number)
         {
             var session = new CallSession(number);
+            Sdk.LastCall = session;
             if (Sdk.LoggedInAccount == null)
             {
                 session.ErrCode = 1;
