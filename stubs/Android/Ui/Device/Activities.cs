@@ -193,6 +193,21 @@ namespace AndroidStub
             activity.PerformCreate();
         }
 
+        /// <summary>A new boot: the activities of an earlier one end, and what they showed goes.</summary>
+        internal static void Reset()
+        {
+            Foreground = false;
+            Stack.ForEach(a => a.Finish());
+            Settle();
+            Stack.Clear();
+            Dialogs.Shown.Clear();
+            Dialogs.Bars.Clear();
+            PermissionPrompt.Reset();
+            Screen.TakeNotes();
+            Foreground = true;
+            visible = false;
+        }
+
         /// <summary>Brings every activity to the state it should be in: the top one resumed, the others stopped, the
         /// finishing ones destroyed (after the next one came back, with its result).</summary>
         public static void Settle()
@@ -292,6 +307,12 @@ namespace AndroidStub
                 requests.RemoveAt(0);
                 request.Done(request.Results);
             }
+        }
+
+        internal static void Reset()
+        {
+            requests.Clear();
+            denied.Clear();
         }
 
         /// <summary>The user's answer to the prompt on screen; false when none is shown.</summary>

@@ -36,10 +36,17 @@ namespace AndroidStub
         /// <summary>Starts the app as the phone does: the application object, its OnCreate, then the launcher activity.</summary>
         public string Boot()
         {
+            if (Current == null)
+            {
+                Looper.UncaughtException += e => AndroidStub.Screen.Note("crash: " + Describe(e));
+            }
+            else
+            {
+                MainThread.Run(Activities.Reset);
+            }
             Current = this;
             ResourceTable.App = app;
             ResourceTable.BaseDir = Path.GetDirectoryName(app.Location);
-            Looper.UncaughtException += e => AndroidStub.Screen.Note("crash: " + Describe(e));
             Phone.SetSystemService(Context.InputMethodService, new Android.Views.InputMethods.InputMethodManager());
             var types = app.GetTypes();
             var applicationType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
@@ -143,7 +150,7 @@ namespace AndroidStub
                 case "menu": return Do(() => Menu(rest));
                 case "key": return Do(() => Key(rest));
                 case "allow":
-                case "deny": return Do(() => PermissionPrompt.Answer(words[0] == "allow") ? null : "error: no permission prompt");
+                case "deny": return Do(() => Activities.Top != null && PermissionPrompt.Answer(words[0] == "allow") ? null : "error: no permission prompt");
                 case "start": return Do(() => Start(rest));
                 case "send": return Do(() => Send(words));
                 case "wifi": return Do(() => Wifi(words));
@@ -239,7 +246,7 @@ namespace AndroidStub
             var view = Find(name);
             if (view == null && Activities.Top?.OptionsMenu is Menu menu)
             {
-                view = menu.Items.FirstOrDefault(i => ResourceTable.IdName(i.ItemId) == name)?.ActionView?.FindViewById(ResourceTable.Id("id", "search_src_text"));
+                view = menu.Items.FirstOrDefault(i => i.IsVisible && ResourceTable.IdName(i.ItemId) == name)?.ActionView?.FindViewById(ResourceTable.Id("id", "search_src_text"));
             }
             if (view is EditText field)
             {
@@ -261,7 +268,7 @@ namespace AndroidStub
             {
                 return "error: row [ID] N";
             }
-            var views = words.Length > 2 ? new[] { Find(words[1]) } : Reachable().Where(v => v is ListView || v is Android.Support.Design.Widget.TabLayout);
+            var views = words.Length > 2 ? new[] { Find(words[1]) } : Reachable().OfType<ListView>().Cast<View>();
             switch (views.FirstOrDefault())
             {
                 case ListView list when n < list.ChildCount:
@@ -280,7 +287,7 @@ namespace AndroidStub
 
         void Back()
         {
-            if (PermissionPrompt.Answer(false))
+            if (Activities.Top != null && PermissionPrompt.Answer(false))
             {
                 return;
             }

@@ -60,7 +60,8 @@ namespace AndroidStub
                 var items = (top.OptionsMenu as Menu)?.Items.Where(i => i.IsVisible).ToList();
                 if (items != null && items.Count > 0)
                 {
-                    text.Append("menu: " + string.Join(", ", items.Select(i => ResourceTable.IdName(i.ItemId) + (i.Title != null ? " \"" + i.Title + "\"" : ""))) + "\n");
+                    text.Append("menu: " + string.Join(", ", items.Select(i => ResourceTable.IdName(i.ItemId) + (i.Title != null ? " \"" + i.Title + "\"" : "")
+                        + (i.ActionView is Android.Support.V7.Widget.SearchView search && search.Query.Length > 0 ? " query=\"" + search.Query + "\"" : ""))) + "\n");
                 }
                 foreach (var view in top.Content.Children)
                 {
@@ -78,7 +79,7 @@ namespace AndroidStub
                     Write(text, dialog.Root);
                 }
             }
-            if (PermissionPrompt.Asking != null)
+            if (top != null && PermissionPrompt.Asking != null)
             {
                 text.Append("permission: " + PermissionPrompt.Asking + " (allow/deny)\n");
             }

@@ -253,9 +253,10 @@ namespace Android.Views
             return focused;
         }
 
+        /// <summary>Takes the focus from this view, or from the one inside it that has it.</summary>
         public void ClearFocus()
         {
-            SetFocused(false);
+            FindFocus()?.SetFocused(false);
         }
 
         internal void SetFocused(bool value)
