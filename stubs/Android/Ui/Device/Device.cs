@@ -20,7 +20,7 @@ namespace AndroidStub
     public class Device
     {
         public const string Help = "commands: screen | tap ID|TEXT | longtap ID | type ID TEXT | row [ID] N | back | menu ITEM | key C | allow | deny"
-            + " | start ACTIVITY | send ACTION [KEY=VALUE ...] | wifi on|off [RSSI] | background | foreground | wait MS | quit";
+            + " | start ACTIVITY|ACTION [URI] | send ACTION [KEY=VALUE ...] | wifi on|off [RSSI] | background | foreground | wait MS | quit";
 
         readonly Assembly app;
         Type launcher;
@@ -342,14 +342,25 @@ namespace AndroidStub
             return null;
         }
 
-        string Start(string name)
+        /// <summary>`start NAME [URI]`, as `am start`: NAME is an activity's class name, or an action that one of the app's
+        /// activities has an intent filter for (with the URI's scheme).</summary>
+        string Start(string line)
         {
-            var type = Activities.Find(name);
-            if (type == null)
+            var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var data = words.Length > 1 ? Android.Net.Uri.Parse(words[1]) : null;
+            var type = words.Length > 0 ? Activities.Find(words[0]) : null;
+            var intent = type != null ? new Intent(Activities.App, type) { Data = data } : null;
+            if (type == null && words.Length > 0)
             {
-                return "error: no activity '" + name + "'";
+                type = app.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(words[0])
+                    && (f.DataScheme == null || f.DataScheme == data?.Scheme)));
+                intent = type == null ? null : new Intent(words[0], data) { Component = new ComponentName(Activities.App, type) };
             }
-            Activities.Start(new Intent(Activities.App, type).AddFlags(ActivityFlags.NewTask), null, -1);
+            if (intent == null)
+            {
+                return "error: no activity for '" + line + "'";
+            }
+            Activities.Start(intent.AddFlags(ActivityFlags.NewTask), null, -1);
             return null;
         }
 
