@@ -1,6 +1,6 @@
-// Stand-in for Android.App.Activity (the lifecycle the device drives, content view, options menu, keys, touches,
-// results, permission requests), the activity half of Android.Content.Context (StartActivity, Resources, Assets,
-// GetString, Theme, CheckSelfPermission), the manifest attributes ([Activity], [IntentFilter], [MetaData]) and
+// Stand-in for Android.App.Activity (the lifecycle the device drives, content view, options menu, keys, touches),
+// the activity half of Android.Content.Context (StartActivity, Resources, Assets,
+// GetString, CheckSelfPermission), the manifest attributes ([Activity], [IntentFilter], [MetaData]) and
 // their enums in Android.Content.PM, and Android.Resource's framework ids.
 using System;
 using System.Collections.Generic;
@@ -22,27 +22,15 @@ namespace Android.Content
 
         public virtual AssetManager Assets => AssetManager.Instance;
 
-        public virtual Resources.Theme Theme => new Resources.Theme();
-
         public string GetString(int resId)
         {
             return Resources.GetString(resId);
         }
 
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs)
-        {
-            return Resources.GetString(resId, formatArgs);
-        }
-
-        public Java.Lang.ICharSequence GetText(int resId)
-        {
-            return Resources.GetText(resId);
-        }
-
         /// <summary>Starts an activity of the app, or hands the intent to the phone (a URL to open, a number to call).</summary>
         public virtual void StartActivity(Intent intent)
         {
-            AndroidStub.Activities.Start(intent, null, -1);
+            AndroidStub.Activities.Start(intent);
         }
 
         public void StartActivity(Type type)
@@ -59,8 +47,6 @@ namespace Android.Content
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
-
     public partial class Activity : ContextThemeWrapper
     {
         Window window;
@@ -78,15 +64,6 @@ namespace Android.App
 
         internal State LifeState { get; set; } = State.New;
 
-        /// <summary>The activity that asked for a result, and its request code.</summary>
-        internal Activity Caller { get; set; }
-
-        internal int RequestCode { get; set; } = -1;
-
-        internal Result ResultCode { get; private set; } = Result.Canceled;
-
-        internal Intent ResultData { get; private set; }
-
         public Intent Intent { get; set; }
 
         public Application Application => AndroidStub.Activities.App;
@@ -95,11 +72,11 @@ namespace Android.App
 
         public ScreenOrientation RequestedOrientation { get; set; }
 
-        public bool IsFinishing { get; private set; }
+        internal bool IsFinishing { get; private set; }
 
-        public bool IsDestroyed => LifeState == State.Destroyed;
+        internal bool IsDestroyed => LifeState == State.Destroyed;
 
-        public Window Window => window ?? (window = new Window(this));
+        internal Window Window => window ?? (window = new Window(this));
 
         /// <summary>The root of the content view (what SetContentView filled).</summary>
         internal ViewGroup Content => (ViewGroup)Window.DecorView;
@@ -160,32 +137,6 @@ namespace Android.App
             }
         }
 
-        public override void StartActivity(Intent intent)
-        {
-            AndroidStub.Activities.Start(intent, this, -1);
-        }
-
-        public void StartActivityForResult(Intent intent, int requestCode)
-        {
-            AndroidStub.Activities.Start(intent, this, requestCode);
-        }
-
-        public void StartActivityForResult(Type activityType, int requestCode)
-        {
-            StartActivityForResult(new Intent(this, activityType), requestCode);
-        }
-
-        public void SetResult(Result resultCode)
-        {
-            SetResult(resultCode, null);
-        }
-
-        public void SetResult(Result resultCode, Intent data)
-        {
-            ResultCode = resultCode;
-            ResultData = data;
-        }
-
         public virtual void Finish()
         {
             if (!IsFinishing)
@@ -193,12 +144,6 @@ namespace Android.App
                 IsFinishing = true;
                 AndroidStub.MainThread.Post(AndroidStub.Activities.Settle);
             }
-        }
-
-        public void InvalidateOptionsMenu()
-        {
-            menu = null;
-            AndroidStub.MainThread.Post(CreateOptionsMenu);
         }
 
         internal void CreateOptionsMenu()
@@ -224,10 +169,6 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
             AndroidStub.Activities.Tell(c => c.OnActivityCreated(this, savedInstanceState));
-        }
-
-        protected virtual void OnPostCreate(Bundle savedInstanceState)
-        {
         }
 
         protected virtual void OnStart()
@@ -276,14 +217,6 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
-        {
-        }
-
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
-        {
-        }
-
         public virtual bool OnCreateOptionsMenu(IMenu menu)
         {
             return true;
@@ -329,22 +262,11 @@ namespace Android.App
             return OnTouchEvent(ev);
         }
 
-        public void RequestPermissions(string[] permissions, int requestCode)
-        {
-            AndroidStub.PermissionPrompt.Ask(permissions, results => OnRequestPermissionsResult(requestCode, permissions, results));
-        }
-
-        public bool ShouldShowRequestPermissionRationale(string permission)
-        {
-            return AndroidStub.PermissionPrompt.ShouldShowRationale(permission);
-        }
-
         // What the device calls to move the activity through its states.
         internal void PerformCreate()
         {
             LifeState = State.Created;
             OnCreate(null);
-            OnPostCreate(null);
         }
 
         internal void PerformStart()
@@ -388,11 +310,6 @@ namespace Android.App
         {
             OnNewIntent(intent);
         }
-
-        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
-        {
-            OnActivityResult(requestCode, resultCode, data);
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
@@ -402,14 +319,8 @@ namespace Android.App
         public string Label { get; set; }
         public string Name { get; set; }
         public string Theme { get; set; }
-        public string Icon { get; set; }
-        public bool NoHistory { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public LaunchMode LaunchMode { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; }
-        public SoftInput WindowSoftInputMode { get; set; }
-        public bool Exported { get; set; }
-        public string ParentActivity { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
@@ -422,7 +333,6 @@ namespace Android.App
 
         public string Name { get; }
         public string Value { get; set; }
-        public string Resource { get; set; }
     }
 }
 
@@ -439,9 +349,6 @@ namespace Android.Content
         public string[] Actions { get; }
         public string[] Categories { get; set; }
         public string DataScheme { get; set; }
-        public string DataHost { get; set; }
-        public string DataMimeType { get; set; }
-        public int Priority { get; set; }
     }
 }
 
@@ -453,9 +360,6 @@ namespace Android.Content.PM
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
 
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, Nosensor = 5 }
-
-    [Flags]
-    public enum SoftInput { StateUnspecified = 0, StateHidden = 2, StateAlwaysHidden = 3, AdjustResize = 16, AdjustPan = 32 }
 }
 
 namespace Android

@@ -1,4 +1,4 @@
-// Stand-in for Android's dialogs and bars over an activity: Android.App.Dialog, AlertDialog (+Builder), ProgressDialog,
+// Stand-in for Android's dialogs and bars over an activity: Android.App.Dialog, AlertDialog (+Builder with a view), ProgressDialog,
 // Android.Support.V7.App.AlertDialog, and Android.Support.Design.Widget.Snackbar. Each shown one sits on its
 // activity's screen (AndroidStub.Dialogs) until dismissed.
 using System;
@@ -31,7 +31,7 @@ namespace AndroidStub
 
 namespace Android.App
 {
-    public partial class Dialog : Java.Lang.Object, IDialogInterface
+    public partial class Dialog : Java.Lang.Object
     {
         readonly FrameLayout root;
 
@@ -55,36 +55,15 @@ namespace Android.App
 
         internal string TitleText { get; set; }
 
-        public void SetTitle(string title)
-        {
-            TitleText = title;
-        }
-
         public void SetCancelable(bool flag)
         {
             Cancelable = flag;
         }
 
-        public void SetContentView(int layoutResID)
-        {
-            root.RemoveAllViews();
-            LayoutInflater.From(Context).Inflate(layoutResID, root, true);
-        }
-
-        public void SetContentView(View view)
+        internal void SetContentView(View view)
         {
             root.RemoveAllViews();
             root.AddView(view);
-        }
-
-        public View FindViewById(int id)
-        {
-            return root.FindViewById(id);
-        }
-
-        public T FindViewById<T>(int id) where T : View
-        {
-            return (T)root.FindViewById(id);
         }
 
         /// <summary>Shows the dialog over its activity; an activity that is gone has no window to show it in.</summary>
@@ -113,56 +92,23 @@ namespace Android.App
             AndroidStub.Dialogs.Shown.Remove(this);
         }
 
-        public void Cancel()
+        internal void Cancel()
         {
             Dismiss();
         }
-
-        public void Hide()
-        {
-            Dismiss();
-        }
-    }
-
-    public interface IDialogInterface : IJavaObject
-    {
-        void Dismiss();
-        void Cancel();
-    }
-
-    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
-
-    public partial class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(DialogButtonType which)
-        {
-            Which = (int)which;
-        }
-
-        public int Which { get; }
     }
 
     public partial class AlertDialog : Dialog
     {
         internal string Message;
         internal View CustomView;
-        internal readonly List<(string Text, DialogButtonType Which, EventHandler<DialogClickEventArgs> Handler)> Buttons = new List<(string, DialogButtonType, EventHandler<DialogClickEventArgs>)>();
         bool built;
 
         protected internal AlertDialog(Context context) : base(context)
         {
         }
 
-        public void SetMessage(string message)
-        {
-            Message = message;
-            if (built)
-            {
-                ((TextView)Root.FindViewById(AndroidStub.Screen.MessageId))?.Replace(message ?? "", 0);
-            }
-        }
-
-        /// <summary>The parts as Android lays them out: title, message or the custom view, then the buttons.</summary>
+        /// <summary>The parts as Android lays them out: title, message (and a progress wheel) or the custom view.</summary>
         internal override void OnShow()
         {
             if (built)
@@ -187,54 +133,18 @@ namespace Android.App
             {
                 layout.AddView(CustomView);
             }
-            foreach (var button in Buttons)
-            {
-                var view = new Button(Context) { Text = button.Text };
-                var which = button;
-                view.Click += (s, e) =>
-                {
-                    which.Handler?.Invoke(this, new DialogClickEventArgs(which.Which));
-                    Dismiss();
-                };
-                layout.AddView(view);
-            }
             SetContentView(layout);
         }
 
         public partial class Builder : Java.Lang.Object
         {
             readonly Context context;
-            string title;
-            string message;
             View view;
             bool cancelable = true;
-            readonly List<(string, DialogButtonType, EventHandler<DialogClickEventArgs>)> buttons = new List<(string, DialogButtonType, EventHandler<DialogClickEventArgs>)>();
 
             public Builder(Context context)
             {
                 this.context = context;
-            }
-
-            public Builder SetTitle(string title)
-            {
-                this.title = title;
-                return this;
-            }
-
-            public Builder SetTitle(int titleId)
-            {
-                return SetTitle(context.GetString(titleId));
-            }
-
-            public Builder SetMessage(string message)
-            {
-                this.message = message;
-                return this;
-            }
-
-            public Builder SetMessage(int messageId)
-            {
-                return SetMessage(context.GetString(messageId));
             }
 
             public Builder SetView(View view)
@@ -249,32 +159,11 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                buttons.Add((text, DialogButtonType.Positive, handler));
-                return this;
-            }
-
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                buttons.Add((text, DialogButtonType.Negative, handler));
-                return this;
-            }
-
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                buttons.Add((text, DialogButtonType.Neutral, handler));
-                return this;
-            }
-
             public virtual AlertDialog Create()
             {
                 var dialog = NewDialog(context);
-                dialog.TitleText = title;
-                dialog.Message = message;
                 dialog.CustomView = view;
                 dialog.SetCancelable(cancelable);
-                dialog.Buttons.AddRange(buttons);
                 return dialog;
             }
 
@@ -298,11 +187,9 @@ namespace Android.App
         {
         }
 
-        public bool Indeterminate { get; set; }
-
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate)
         {
-            var dialog = new ProgressDialog(context) { Indeterminate = indeterminate, TitleText = title, Message = message };
+            var dialog = new ProgressDialog(context) { TitleText = title, Message = message };
             dialog.Show();
             return dialog;
         }
@@ -337,8 +224,6 @@ namespace Android.Support.Design.Widget
     public partial class Snackbar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2;
-        public const int LengthShort = -1;
-        public const int LengthLong = 0;
 
         readonly LinearLayout layout;
         readonly Button action;
@@ -376,15 +261,13 @@ namespace Android.Support.Design.Widget
             return this;
         }
 
-        public bool IsShown => AndroidStub.Dialogs.Bars.Contains(this);
-
         public void Show()
         {
             AndroidStub.Dialogs.Bars.Remove(this);
             AndroidStub.Dialogs.Bars.Add(this);
             if (duration != LengthIndefinite)
             {
-                AndroidStub.MainThread.Post(Dismiss, duration == LengthShort ? 1500 : 2750);
+                AndroidStub.MainThread.Post(Dismiss, duration == -1 ? 1500 : 2750);
             }
         }
 

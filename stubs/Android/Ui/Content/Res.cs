@@ -254,24 +254,9 @@ namespace Android.Content.Res
             return Value(id, "string");
         }
 
-        public string GetString(int id, params Java.Lang.Object[] formatArgs)
-        {
-            return string.Format(GetString(id), formatArgs);
-        }
-
-        public Java.Lang.ICharSequence GetText(int id)
-        {
-            return new Java.Lang.String(GetString(id));
-        }
-
         public Color GetColor(int id)
         {
             return new Color(ParseColor(AndroidStub.ResourceTable.Text(Value(id, "color"))));
-        }
-
-        public Color GetColor(int id, Theme theme)
-        {
-            return GetColor(id);
         }
 
         internal static int ParseColor(string value)
@@ -308,11 +293,6 @@ namespace Android.Content.Res
             return drawable;
         }
 
-        public Drawable GetDrawable(int id, Theme theme)
-        {
-            return GetDrawable(id);
-        }
-
         public int GetIdentifier(string name, string defType, string defPackage)
         {
             return AndroidStub.ResourceTable.Id(defType, name);
@@ -320,7 +300,6 @@ namespace Android.Content.Res
 
         public partial class Theme : Java.Lang.Object
         {
-            internal string Name;
         }
     }
 
@@ -378,7 +357,6 @@ namespace Android.Content.Res
         internal AssetFileDescriptor(string path)
         {
             Path = path;
-            Length = new FileInfo(path).Length;
         }
 
         /// <summary>The asset's file on disk (what the media stand-ins play).</summary>
@@ -386,13 +364,12 @@ namespace Android.Content.Res
 
         public long StartOffset => 0;
 
-        public long Length { get; }
-
-        public long DeclaredLength => Length;
+        public long Length => new FileInfo(Path).Length;
 
         public void Close()
         {
         }
+
     }
 }
 
@@ -405,10 +382,6 @@ namespace Android.Support.V4.Content.Res
             return res.GetColor(id).ToArgb();
         }
 
-        public static Android.Graphics.Drawables.Drawable GetDrawable(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme)
-        {
-            return res.GetDrawable(id);
-        }
     }
 }
 

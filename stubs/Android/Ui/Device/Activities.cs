@@ -1,5 +1,5 @@
 // Stand-in for Android's activity manager: the app's back stack, starting activities from intents (flags, launch
-// modes, results), moving each activity through its lifecycle, the UiHidden trim-memory signal, intents handed to the
+// modes), moving each activity through its lifecycle, the UiHidden trim-memory signal, intents handed to the
 // phone ("opened: URL"), the permission prompt, and the main thread helpers the UI half uses.
 using System;
 using System.Collections.Generic;
@@ -107,7 +107,7 @@ namespace AndroidStub
                 ?? types.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
         }
 
-        public static void Start(Intent intent, Activity caller, int requestCode)
+        public static void Start(Intent intent)
         {
             var type = intent.Component?.Type ?? (intent.Component != null ? Find(intent.Component.ClassName) : null);
             if (type == null)
@@ -120,7 +120,7 @@ namespace AndroidStub
             {
                 try
                 {
-                    Launch(type, new Intent(intent), caller, requestCode);
+                    Launch(type, new Intent(intent));
                 }
                 finally
                 {
@@ -146,7 +146,7 @@ namespace AndroidStub
             }
         }
 
-        static void Launch(Type type, Intent intent, Activity caller, int requestCode)
+        static void Launch(Type type, Intent intent)
         {
             var attribute = type.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
             var flags = intent.Flags;
@@ -186,8 +186,6 @@ namespace AndroidStub
             }
             var activity = (Activity)Activator.CreateInstance(type, true);
             activity.Title = attribute.Label ?? AppLabel;
-            activity.Caller = requestCode >= 0 ? caller : null;
-            activity.RequestCode = requestCode;
             activity.Attach(App, intent);
             Stack.Add(activity);
             activity.PerformCreate();
@@ -209,7 +207,7 @@ namespace AndroidStub
         }
 
         /// <summary>Brings every activity to the state it should be in: the top one resumed, the others stopped, the
-        /// finishing ones destroyed (after the next one came back, with its result).</summary>
+        /// finishing ones destroyed (after the next one came back).</summary>
         public static void Settle()
         {
             if (!MainThread.IsMain)
@@ -221,11 +219,6 @@ namespace AndroidStub
             foreach (var shown in Stack.Where(a => a != top && a.LifeState == Activity.State.Resumed).ToList())
             {
                 shown.PerformPause();
-            }
-            foreach (var done in Stack.Where(a => a.IsFinishing && a.Caller != null && a.Caller == top).ToList())
-            {
-                done.Caller = null;
-                top.PerformActivityResult(done.RequestCode, done.ResultCode, done.ResultData);
             }
             if (top != null && top.LifeState != Activity.State.Resumed)
             {

@@ -69,7 +69,7 @@ namespace AndroidStub
         void StartLauncher()
         {
             var intent = new Intent(Activities.App, launcher).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
-            Activities.Start(intent, null, -1);
+            Activities.Start(intent);
         }
 
         static string Describe(Exception e)
@@ -360,7 +360,7 @@ namespace AndroidStub
             {
                 return "error: no activity for '" + line + "'";
             }
-            Activities.Start(intent.AddFlags(ActivityFlags.NewTask), null, -1);
+            Activities.Start(intent.AddFlags(ActivityFlags.NewTask));
             return null;
         }
 

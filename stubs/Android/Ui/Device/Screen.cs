@@ -157,7 +157,7 @@ namespace AndroidStub
                     for (int i = 0; i < tabs.TabCount; i++)
                     {
                         var tab = tabs.GetTabAt(i);
-                        text.Append("tab " + i + (tab.IsSelected ? " selected" : "") + (tab.Text != null ? " \"" + tab.Text + "\"" : "") + "\n");
+                        text.Append("tab " + i + (tab.IsSelected ? " selected" : "") + "\n");
                         if (tab.CustomView != null)
                         {
                             Write(text, tab.CustomView);

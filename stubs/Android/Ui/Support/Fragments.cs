@@ -42,12 +42,6 @@ namespace Android.Support.V4.App
 
         public bool RetainInstance { get; set; }
 
-        public bool IsAdded => Activity != null;
-
-        public bool IsVisible => IsAdded && View != null && View.Visibility == ViewStates.Visible;
-
-        public virtual bool UserVisibleHint { get; set; } = true;
-
         public virtual void OnAttach(Activity activity)
         {
         }
@@ -59,14 +53,6 @@ namespace Android.Support.V4.App
         public virtual Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             return null;
-        }
-
-        public virtual void OnViewCreated(Android.Views.View view, Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnActivityCreated(Bundle savedInstanceState)
-        {
         }
 
         public virtual void OnStart()
@@ -85,15 +71,7 @@ namespace Android.Support.V4.App
         {
         }
 
-        public virtual void OnDestroyView()
-        {
-        }
-
         public virtual void OnDestroy()
-        {
-        }
-
-        public virtual void OnDetach()
         {
         }
 
@@ -111,16 +89,6 @@ namespace Android.Support.V4.App
             return AndroidStub.PermissionPrompt.ShouldShowRationale(permission);
         }
 
-        public void StartActivity(Intent intent)
-        {
-            Activity.StartActivity(intent);
-        }
-
-        public string GetString(int resId)
-        {
-            return Resources.GetString(resId);
-        }
-
         /// <summary>Attaches the fragment to its activity and makes its view inside the container.</summary>
         internal void Add(Activity activity, ViewGroup container)
         {
@@ -129,11 +97,6 @@ namespace Android.Support.V4.App
             OnCreate(null);
             LifeState = State.Created;
             View = OnCreateView(LayoutInflater.From(activity), container, null);
-            if (View != null)
-            {
-                OnViewCreated(View, null);
-            }
-            OnActivityCreated(null);
         }
 
         /// <summary>Moves the fragment up or down to its activity's state.</summary>
@@ -170,9 +133,7 @@ namespace Android.Support.V4.App
             MoveTo(State.Created);
             if (LifeState != State.New)
             {
-                OnDestroyView();
                 OnDestroy();
-                OnDetach();
                 LifeState = State.New;
             }
         }
@@ -286,32 +247,8 @@ namespace Android.Support.V4.App
             manager.Add(fragment, container);
             return fragment.View;
         }
-
-        internal override void SetPrimary(int position)
-        {
-            for (int i = 0; i < Count; i++)
-            {
-                var fragment = GetItem(i);
-                if (manager.Fragments.Contains(fragment) && fragment.UserVisibleHint != (i == position))
-                {
-                    fragment.UserVisibleHint = i == position;
-                }
-            }
-        }
     }
 
-    public static partial class ActivityCompat
-    {
-        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
-        {
-            activity.RequestPermissions(permissions, requestCode);
-        }
-
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission)
-        {
-            return activity.ShouldShowRequestPermissionRationale(permission);
-        }
-    }
 }
 
 namespace Android.Support.V4.View
@@ -320,17 +257,8 @@ namespace Android.Support.V4.View
     {
         public abstract int Count { get; }
 
-        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position)
-        {
-            return null;
-        }
-
         /// <summary>Makes the page's view (a fragment's view for fragment adapters).</summary>
         internal abstract Android.Views.View Instantiate(ViewGroup container, int position);
-
-        internal virtual void SetPrimary(int position)
-        {
-        }
     }
 
     /// <summary>Pages side by side: the current one is shown; it and its neighbours are made, as a phone does.</summary>
@@ -360,7 +288,8 @@ namespace Android.Support.V4.View
             public int Position { get; }
         }
 
-        public int OffscreenPageLimit { get; set; } = 1;
+        /// <summary>Pages kept made on each side of the current one.</summary>
+        const int OffscreenPageLimit = 1;
 
         public PagerAdapter Adapter
         {
@@ -375,13 +304,13 @@ namespace Android.Support.V4.View
 
         internal event Action AdapterChanged;
 
-        public int CurrentItem
+        internal int CurrentItem
         {
             get => current;
-            set => SetCurrentItem(value, true);
+            set => SetCurrentItem(value);
         }
 
-        public void SetCurrentItem(int item, bool smoothScroll)
+        void SetCurrentItem(int item)
         {
             if (adapter == null || item < 0 || item >= adapter.Count || item == current)
             {
@@ -413,7 +342,6 @@ namespace Android.Support.V4.View
                     }
                 }
             }
-            adapter.SetPrimary(current);
         }
     }
 }
@@ -421,7 +349,7 @@ namespace Android.Support.V4.View
 namespace Android.Support.Design.Widget
 {
     /// <summary>Tabs over a ViewPager: one per page; selecting a tab turns the pager to its page.</summary>
-    public partial class TabLayout : HorizontalScrollView
+    public partial class TabLayout : FrameLayout
     {
         readonly List<Tab> tabs = new List<Tab>();
         Android.Support.V4.View.ViewPager pager;
@@ -436,7 +364,7 @@ namespace Android.Support.Design.Widget
 
         public int TabCount => tabs.Count;
 
-        public int SelectedTabPosition => pager?.CurrentItem ?? 0;
+        int SelectedTabPosition => pager?.CurrentItem ?? 0;
 
         public Tab GetTabAt(int index)
         {
@@ -456,13 +384,16 @@ namespace Android.Support.Design.Widget
             tabs.Clear();
             for (int i = 0; i < (pager.Adapter?.Count ?? 0); i++)
             {
-                tabs.Add(new Tab(this, i) { Text = pager.Adapter.GetPageTitleFormatted(i)?.ToString() });
+                tabs.Add(new Tab(this, i));
             }
         }
 
         internal void Select(int position)
         {
-            pager?.SetCurrentItem(position, true);
+            if (pager != null)
+            {
+                pager.CurrentItem = position;
+            }
         }
 
         public sealed partial class Tab : Java.Lang.Object
@@ -476,8 +407,6 @@ namespace Android.Support.Design.Widget
             }
 
             public int Position { get; }
-
-            public string Text { get; set; }
 
             public Android.Views.View CustomView { get; private set; }
 
@@ -498,20 +427,6 @@ namespace Android.Support.Design.Widget
             {
                 parent.Select(Position);
             }
-        }
-    }
-}
-
-namespace Android.Widget
-{
-    public partial class HorizontalScrollView : FrameLayout
-    {
-        public HorizontalScrollView(Context context) : base(context)
-        {
-        }
-
-        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
         }
     }
 }
@@ -553,25 +468,18 @@ namespace Android.Support.V7.App
             this.activity = activity;
         }
 
-        public string Title
-        {
-            get => activity.Title;
-            set => activity.Title = value;
-        }
+        internal string Title => activity.Title;
 
-        public bool DisplayShowTitle { get; private set; } = true;
+        internal bool DisplayShowTitle { get; private set; } = true;
 
-        public bool DisplayHomeAsUp { get; private set; }
+        internal bool DisplayHomeAsUp { get; private set; }
 
-        public Android.Views.View CustomView { get; private set; }
-
-        public Drawable Background { get; private set; }
-
-        public Drawable Logo { get; private set; }
+        Drawable background;
+        Drawable logo;
 
         public void SetLogo(int resId)
         {
-            Logo = activity.Resources.GetDrawable(resId);
+            logo = activity.Resources.GetDrawable(resId);
         }
 
         public void SetDisplayUseLogoEnabled(bool useLogo)
@@ -592,18 +500,9 @@ namespace Android.Support.V7.App
             DisplayHomeAsUp = showHomeAsUp;
         }
 
-        public void SetDisplayShowCustomEnabled(bool showCustom)
-        {
-        }
-
-        public void SetCustomView(Android.Views.View view)
-        {
-            CustomView = view;
-        }
-
         public void SetBackgroundDrawable(Drawable d)
         {
-            Background = d;
+            background = d;
         }
     }
 }

@@ -16,15 +16,12 @@ namespace Android.Views
     public interface IMenu : IJavaObject
     {
         IMenuItem FindItem(int id);
-        IMenuItem GetItem(int index);
-        int Size();
         void Clear();
     }
 
     public interface IMenuItem : IJavaObject
     {
         int ItemId { get; }
-        Java.Lang.ICharSequence TitleFormatted { get; }
         bool IsVisible { get; }
         IMenuItem SetVisible(bool visible);
         View ActionView { get; }
@@ -68,10 +65,6 @@ namespace AndroidStub
 
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
 
-        public IMenuItem GetItem(int index) => Items[index];
-
-        public int Size() => Items.Count;
-
         public void Clear() => Items.Clear();
     }
 
@@ -88,8 +81,6 @@ namespace AndroidStub
         public int ItemId { get; }
 
         public string Title { get; }
-
-        public Java.Lang.ICharSequence TitleFormatted => new Java.Lang.String(Title);
 
         public bool IsVisible { get; private set; }
 
@@ -172,21 +163,10 @@ namespace Android.Support.V7.Widget
 
 namespace Android.Views.Animations
 {
-    /// <summary>An animation is not drawn on the device: it starts and ends at once, telling its listeners.</summary>
+    /// <summary>An animation is not drawn on the device: it ends after its duration, telling its listeners.</summary>
     public partial class Animation : Java.Lang.Object
     {
-        public event EventHandler<AnimationStartEventArgs> AnimationStart;
         public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-
-        public partial class AnimationStartEventArgs : EventArgs
-        {
-            public AnimationStartEventArgs(Animation animation)
-            {
-                Animation = animation;
-            }
-
-            public Animation Animation { get; }
-        }
 
         public partial class AnimationEndEventArgs : EventArgs
         {
@@ -202,14 +182,11 @@ namespace Android.Views.Animations
 
         public bool FillBefore { get; set; }
 
-        public bool FillAfter { get; set; }
-
         /// <summary>Runs on the main loop after the caller has set its listeners, as the drawing would.</summary>
         internal void Run()
         {
             AndroidStub.MainThread.Post(() =>
             {
-                AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
                 AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
             }, Duration);
         }
@@ -219,14 +196,6 @@ namespace Android.Views.Animations
     {
         public AlphaAnimation(float fromAlpha, float toAlpha)
         {
-        }
-    }
-
-    public static partial class AnimationUtils
-    {
-        public static Animation LoadAnimation(Context context, int id)
-        {
-            return new Animation();
         }
     }
 }

@@ -34,13 +34,6 @@ namespace Android.Views
         /// <summary>The view the device touched.</summary>
         internal View Target { get; }
 
-        public float GetX() => 0;
-
-        public float GetY() => 0;
-    }
-
-    public interface IViewParent : IJavaObject
-    {
     }
 
     public partial class View : Java.Lang.Object
@@ -69,8 +62,6 @@ namespace Android.Views
 
         public Java.Lang.Object Tag { get; set; }
 
-        public IViewParent Parent => ParentGroup;
-
         internal ViewGroup ParentGroup { get; set; }
 
         /// <summary>Where an attached view is shown (its activity or dialog); the device reads it.</summary>
@@ -87,12 +78,6 @@ namespace Android.Views
             get => enabled;
             set => enabled = value;
         }
-
-        public bool Clickable { get; set; } = true;
-
-        public bool LongClickable { get; set; } = true;
-
-        public bool Focusable { get; set; }
 
         /// <summary>Nothing is laid out on the device, so every view has no size.</summary>
         public int Width => 0;
@@ -115,14 +100,7 @@ namespace Android.Views
             Background = drawable;
         }
 
-        public void SetBackgroundResource(int id)
-        {
-            Background = Context.Resources.GetDrawable(id);
-        }
-
         public virtual bool HasFocus => focused;
-
-        public bool IsFocused => focused;
 
         public event EventHandler Click;
         public event EventHandler<LongClickEventArgs> LongClick;
@@ -174,7 +152,7 @@ namespace Android.Views
             public bool HasFocus { get; }
         }
 
-        public virtual bool PerformClick()
+        internal virtual bool PerformClick()
         {
             if (clickListener == null && Click == null)
             {
@@ -191,7 +169,7 @@ namespace Android.Views
         {
         }
 
-        public bool PerformLongClick()
+        internal bool PerformLongClick()
         {
             var args = new LongClickEventArgs(true);
             if (LongClick == null)
@@ -270,7 +248,7 @@ namespace Android.Views
 
         internal View Root => ParentGroup == null ? this : ParentGroup.Root;
 
-        public virtual View FindFocus()
+        internal virtual View FindFocus()
         {
             return focused ? this : null;
         }
@@ -296,22 +274,7 @@ namespace Android.Views
             return true;
         }
 
-        public bool Post(Java.Lang.IRunnable action)
-        {
-            return Post(action.Run);
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            AndroidStub.MainThread.Post(action, delayMillis);
-            return true;
-        }
-
         public void RefreshDrawableState()
-        {
-        }
-
-        public void Invalidate()
         {
         }
 
@@ -330,14 +293,9 @@ namespace Android.Views
         {
             Animation = animation;
         }
-
-        public void ClearAnimation()
-        {
-            animation = null;
-        }
     }
 
-    public partial class ViewGroup : View, IViewParent
+    public partial class ViewGroup : View
     {
         readonly List<View> children = new List<View>();
 
@@ -358,7 +316,7 @@ namespace Android.Views
 
         internal override object Window => Host ?? base.Window;
 
-        public virtual int ChildCount => children.Count;
+        internal virtual int ChildCount => children.Count;
 
         public virtual View GetChildAt(int index)
         {
@@ -367,12 +325,12 @@ namespace Android.Views
 
         internal virtual IList<View> Children => children;
 
-        public void AddView(View child)
+        internal void AddView(View child)
         {
             AddView(child, -1);
         }
 
-        public virtual void AddView(View child, int index)
+        internal virtual void AddView(View child, int index)
         {
             child.ParentGroup?.RemoveView(child);
             child.ParentGroup = this;
@@ -386,7 +344,7 @@ namespace Android.Views
             }
         }
 
-        public virtual void RemoveView(View child)
+        internal virtual void RemoveView(View child)
         {
             if (children.Remove(child))
             {
@@ -394,7 +352,7 @@ namespace Android.Views
             }
         }
 
-        public virtual void RemoveAllViews()
+        internal virtual void RemoveAllViews()
         {
             foreach (var child in children.ToList())
             {
@@ -419,7 +377,7 @@ namespace Android.Views
             return null;
         }
 
-        public override View FindFocus()
+        internal override View FindFocus()
         {
             return base.FindFocus() ?? Children.Select(c => c.FindFocus()).FirstOrDefault(f => f != null);
         }
@@ -446,14 +404,10 @@ namespace Android.Views
             DecorView = new Android.Widget.FrameLayout(context);
         }
 
-        public View DecorView { get; }
+        internal View DecorView { get; }
 
-        public View CurrentFocus => DecorView.FindFocus();
+        internal View CurrentFocus => DecorView.FindFocus();
 
-        public bool RequestFeature(WindowFeatures feature)
-        {
-            return true;
-        }
     }
 
     public partial class WindowManagerBadTokenException : Java.Lang.RuntimeException
@@ -490,8 +444,6 @@ namespace Android.Views
 
         public char DisplayLabel { get; }
 
-        public int RepeatCount => 0;
-
         /// <summary>The key code and label a device key name or character stands for.</summary>
         internal static (Keycode, char) Parse(string name)
         {
@@ -510,8 +462,6 @@ namespace Android.Views.InputMethods
 {
     public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
 
-    public enum ShowFlags { Implicit = 1, Forced = 2 }
-
     public enum ImeAction { Unspecified = 0, ImeNull = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6, Previous = 7 }
 
     /// <summary>The soft keyboard: never drawn on the device, so showing and hiding it change nothing.</summary>
@@ -522,9 +472,5 @@ namespace Android.Views.InputMethods
             return true;
         }
 
-        public bool ShowSoftInput(View view, ShowFlags flags)
-        {
-            return true;
-        }
     }
 }

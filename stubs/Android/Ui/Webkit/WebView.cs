@@ -20,7 +20,7 @@ using Android.Views;
 
 namespace Android.Webkit
 {
-    public partial class WebView : Android.Widget.AbsoluteLayout
+    public partial class WebView : ViewGroup
     {
         static readonly HttpClient http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = CookieManager.Instance.Cookies });
         WebViewClient client = new WebViewClient();
@@ -312,11 +312,11 @@ namespace Android.Webkit
 
         internal CookieContainer Cookies { get; } = new CookieContainer();
 
-        public bool AcceptCookie { get; private set; } = true;
+        bool acceptCookie = true;
 
         public void SetAcceptCookie(bool accept)
         {
-            AcceptCookie = accept;
+            acceptCookie = accept;
         }
 
         public void SetAcceptThirdPartyCookies(WebView webview, bool accept)
@@ -370,10 +370,6 @@ namespace Android.Webkit
         public void Cancel()
         {
         }
-
-        public void Proceed()
-        {
-        }
     }
 
     public partial class WebBackForwardList : Java.Lang.Object
@@ -387,8 +383,6 @@ namespace Android.Webkit
         }
 
         public int CurrentIndex { get; }
-
-        public int Size => urls.Count;
 
         public WebHistoryItem GetItemAtIndex(int index)
         {
@@ -404,20 +398,6 @@ namespace Android.Webkit
         }
 
         public string Url { get; }
-    }
-}
-
-namespace Android.Widget
-{
-    public partial class AbsoluteLayout : ViewGroup
-    {
-        public AbsoluteLayout(Context context) : base(context)
-        {
-        }
-
-        public AbsoluteLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
     }
 }
 

@@ -24,10 +24,6 @@ namespace Android.Widget
     {
     }
 
-    public interface ISpinnerAdapter : IAdapter
-    {
-    }
-
     public interface ISectionIndexer : IJavaObject
     {
         int GetPositionForSection(int sectionIndex);
@@ -35,7 +31,7 @@ namespace Android.Widget
         Java.Lang.Object[] GetSections();
     }
 
-    public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+    public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter
     {
         internal event Action Changed;
 
@@ -61,8 +57,6 @@ namespace Android.Widget
         {
             return 0;
         }
-
-        public virtual bool IsEmpty => Count == 0;
 
         public virtual void NotifyDataSetChanged()
         {
@@ -98,7 +92,7 @@ namespace Android.Widget
             public long Id { get; }
         }
 
-        public bool PerformItemClick(View view, int position, long id)
+        internal bool PerformItemClick(View view, int position, long id)
         {
             if (ItemClick == null)
             {
@@ -132,12 +126,7 @@ namespace Android.Widget
         {
         }
 
-        public bool FastScrollEnabled { get; set; }
-
-        public ChoiceMode ChoiceMode { get; set; }
     }
-
-    public enum ChoiceMode { None = 0, Single = 1, Multiple = 2 }
 
     /// <summary>A list whose children are its rows: each layout pass asks the adapter for every row's view.</summary>
     public partial class ListView : AbsListView
@@ -219,7 +208,7 @@ namespace Android.Widget
             }
         }
 
-        public override int ChildCount => Children.Count;
+        internal override int ChildCount => Children.Count;
 
         public int Count => adapter?.Count ?? 0;
     }

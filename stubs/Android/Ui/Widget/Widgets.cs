@@ -90,11 +90,11 @@ namespace Android.Widget
 
         public int SelectionStart { get; internal set; }
 
-        public string Hint { get; set; }
+        internal string Hint { get; set; }
 
         public InputTypes InputType { get; set; } = InputTypes.ClassText;
 
-        public ImeAction ImeOptions { get; set; } = ImeAction.Done;
+        internal ImeAction ImeOptions { get; set; } = ImeAction.Done;
 
         /// <summary>The error shown beside the field (null when none).</summary>
         public string Error { get; private set; }
@@ -104,16 +104,16 @@ namespace Android.Widget
             Error = error;
         }
 
-        public Color CurrentTextColor { get; private set; } = Color.Black;
+        Color textColor = Color.Black;
 
         public void SetTextColor(Color color)
         {
-            CurrentTextColor = color;
+            textColor = color;
         }
 
         public void SetTextColor(ColorStateList colors)
         {
-            CurrentTextColor = new Color(colors.DefaultColor);
+            textColor = new Color(colors.DefaultColor);
         }
 
         /// <summary>The text size in pixels.</summary>
@@ -133,11 +133,11 @@ namespace Android.Widget
 
         public PaintFlags PaintFlags { get; set; }
 
-        public int MaxLines { get; private set; } = int.MaxValue;
+        int maxLines = int.MaxValue;
 
         public void SetMaxLines(int maxLines)
         {
-            MaxLines = maxLines;
+            this.maxLines = maxLines;
         }
 
         /// <summary>The keyboard's action key on this field (Done, Next, Search...).</summary>
@@ -157,12 +157,10 @@ namespace Android.Widget
     {
         public EditText(Context context) : base(context)
         {
-            Focusable = true;
         }
 
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            Focusable = true;
         }
 
         public EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -176,11 +174,6 @@ namespace Android.Widget
                 throw new Java.Lang.RuntimeException("setSpan (" + index + " ... " + index + ") ends beyond length " + Text.Length);
             }
             SelectionStart = index;
-        }
-
-        public void SelectAll()
-        {
-            SelectionStart = 0;
         }
 
         public virtual bool OnKeyPreIme(Keycode keyCode, KeyEvent e)
@@ -251,17 +244,12 @@ namespace Android.Widget
             }
         }
 
-        public void Toggle()
+        internal override void OnClicked()
         {
             Checked = !Checked;
         }
 
-        internal override void OnClicked()
-        {
-            Toggle();
-        }
-
-        public override bool PerformClick()
+        internal override bool PerformClick()
         {
             bool handled = base.PerformClick();
             if (!handled)
@@ -283,17 +271,6 @@ namespace Android.Widget
         }
     }
 
-    public partial class CheckBox : CompoundButton
-    {
-        public CheckBox(Context context) : base(context)
-        {
-        }
-
-        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
     public partial class ImageView : View
     {
         public ImageView(Context context) : base(context)
@@ -311,7 +288,7 @@ namespace Android.Widget
         public Drawable Drawable { get; private set; }
 
         /// <summary>The tint set by SetColorFilter (null when cleared).</summary>
-        public Color? ColorFilter { get; private set; }
+        Color? colorFilter;
 
         public void SetImageResource(int resId)
         {
@@ -330,12 +307,12 @@ namespace Android.Widget
 
         public void SetColorFilter(Color color)
         {
-            ColorFilter = color;
+            colorFilter = color;
         }
 
         public void ClearColorFilter()
         {
-            ColorFilter = null;
+            colorFilter = null;
         }
     }
 
@@ -360,9 +337,6 @@ namespace Android.Widget
         {
         }
 
-        public int Progress { get; set; }
-
-        public bool Indeterminate { get; set; } = true;
     }
 
     public partial class FrameLayout : ViewGroup
@@ -398,17 +372,6 @@ namespace Android.Widget
         }
 
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public partial class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context)
-        {
-        }
-
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }
