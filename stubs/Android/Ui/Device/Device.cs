@@ -225,6 +225,11 @@ namespace AndroidStub
                 var web = Reachable().OfType<WebView>().FirstOrDefault();
                 return web != null && web.Submit(target) ? null : "error: nothing to tap named '" + target + "'";
             }
+            // A touch that the view does not take goes to the view around it, as on the phone.
+            while (view.ParentGroup != null && !view.HasClickHandlers && !view.HasTouchHandlers)
+            {
+                view = view.ParentGroup;
+            }
             var down = new MotionEvent(MotionEventActions.Down, view) { LongPress = longPress };
             var up = new MotionEvent(MotionEventActions.Up, view);
             var top = Activities.Top;
