@@ -45,6 +45,8 @@ namespace AndroidStub
                 MainThread.Run(Activities.Reset);
             }
             Current = this;
+            // The app's personal folder (its database, its terms files) is its own data folder, as on the phone.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.GetFullPath(Phone.DataDir));
             ResourceTable.App = app;
             ResourceTable.BaseDir = Path.GetDirectoryName(app.Location);
             Phone.SetSystemService(Context.InputMethodService, new Android.Views.InputMethods.InputMethodManager());
