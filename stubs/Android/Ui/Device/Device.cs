@@ -19,7 +19,7 @@ namespace AndroidStub
 {
     public class Device
     {
-        public const string Help = "commands: screen | tap ID|TEXT | longtap ID | type ID TEXT | row [ID] N | back | menu ITEM | key C | allow | deny"
+        public const string Help = "commands: screen | tap ID [N]|TEXT | longtap ID [N] | type ID TEXT | row [ID] N | back | menu ITEM | key C | allow | deny"
             + " | start ACTIVITY|ACTION [URI] | send ACTION [KEY=VALUE ...] | wifi on|off [RSSI] | background | foreground | wait MS | quit";
 
         readonly Assembly app;
@@ -213,10 +213,14 @@ namespace AndroidStub
             }
         }
 
+        /// <summary>The view with that id name on screen; "ID N" is the N-th of several (the same id in each list row).</summary>
         static View Find(string name)
         {
+            var parts = name.Split(' ');
+            int index = parts.Length == 2 && int.TryParse(parts[1], out var n) ? n : 0;
+            name = index > 0 || parts.Length == 2 && parts[1] == "0" ? parts[0] : name;
             int id = ResourceTable.Id("id", name);
-            return Reachable().FirstOrDefault(v => (id != 0 && v.Id == id) || ResourceTable.IdName(v.Id) == name);
+            return Reachable().Where(v => (id != 0 && v.Id == id) || ResourceTable.IdName(v.Id) == name).Skip(index).FirstOrDefault();
         }
 
         string Tap(string target, bool longPress)
