@@ -58,6 +58,7 @@ namespace AndroidStub
             Activities.AppTheme = applicationType?.GetCustomAttribute<ApplicationAttribute>().Theme;
             return Do(() =>
             {
+                // The ids are read (and the app's Resource.UpdateIdValues run) before any of the app's code.
                 ResourceTable.Id("id", "");
                 var application = applicationType == null ? new Application()
                     : (Application)Activator.CreateInstance(applicationType, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null,
