@@ -50,7 +50,7 @@ namespace Stubs.Servers
                 message = "<p id=\"error\">Unknown user or wrong password</p>";
             }
             ctx.Response.ContentType = "text/html; charset=utf-8";
-            return "<html lang=\"" + lang + "\"><body><form method=\"post\" action=\"" + AuthorizePath + "\">" + message
+            return "<html lang=\"" + lang + "\"><body>" + message + "<form method=\"post\" action=\"" + AuthorizePath + "\">"
                 + "<input type=\"hidden\" name=\"lang\" value=\"" + lang + "\"/><input name=\"user\"/>"
                 + "<input name=\"password\" type=\"password\"/><input type=\"submit\" value=\"Sign in\"/></form></body></html>";
         }
