@@ -9,9 +9,8 @@ namespace Calligraphy
     {
         static CalligraphyConfig defaultConfig;
 
-        public string FontPath { get; private set; }
-
-        public int AttrId { get; private set; }
+        string fontPath;
+        int attrId;
 
         public static void InitDefault(CalligraphyConfig config)
         {
@@ -24,13 +23,13 @@ namespace Calligraphy
 
             public Builder SetDefaultFontPath(string fontPath)
             {
-                config.FontPath = fontPath;
+                config.fontPath = fontPath;
                 return this;
             }
 
             public Builder SetFontAttrId(int attrId)
             {
-                config.AttrId = attrId;
+                config.attrId = attrId;
                 return this;
             }
 

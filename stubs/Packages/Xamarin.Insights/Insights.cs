@@ -7,11 +7,8 @@ namespace Xamarin
 {
     public static class Insights
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Initialize(string apiKey, Context appContext, bool reportJavaCrashes)
         {
-            IsInitialized = true;
             Console.Error.WriteLine("Insights: initialized");
         }
 
