@@ -15,6 +15,8 @@ namespace Com.Galvorio.Rcs.Call
         readonly long id;
         readonly string number;
         int status;
+        /// <summary>Set when the call goes idle (ended by either side, also before it was dialled): no step moves it again.</summary>
+        bool ended;
         AudioQosInfo audioQos;
 
         internal CallSession(string number)
@@ -77,7 +79,7 @@ namespace Com.Galvorio.Rcs.Call
             {
                 lock (this)
                 {
-                    if (!expected())
+                    if (ended || !expected())
                     {
                         return;
                     }
@@ -90,6 +92,7 @@ namespace Com.Galvorio.Rcs.Call
         {
             int oldStatus = status;
             status = newStatus;
+            ended = newStatus == 0;
             if (newStatus == 0)
             {
                 SipCause = sipCode;
@@ -167,7 +170,7 @@ namespace Com.Galvorio.Rcs.Call
 
         public void Terminate()
         {
-            Step(0, () => status != 0, 0, 0);
+            Step(0, () => true, 0, 0);
         }
 
         public override bool Equals(object obj)
