@@ -219,8 +219,11 @@ namespace App.Tests
                 Assert.Contains("activity: MainActivity", screen);
                 Assert.Contains("tab 3", screen);
                 Assert.DoesNotContain("crash:", phone.Log.ToString());
+                // The restart logs the SDK in with the stored IMS credentials: a measured quality shows only when logged in.
                 phone.Boot();
-                Assert.Contains("activity: MainActivity", phone.Screen());
+                screen = phone.Screen();
+                Assert.Contains("activity: MainActivity", screen);
+                Assert.Contains("quality_text TextView \"Wi-Fi quality: good\"", screen);
             }
         }
     }
