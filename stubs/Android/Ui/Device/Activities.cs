@@ -283,7 +283,7 @@ namespace AndroidStub
             });
         }
 
-        /// <summary>Skips what is granted already; when nothing is left to ask, tells the asker.</summary>
+        /// <summary>Skips what is granted already; when nothing is left to ask, tells the asker and the activity resumes.</summary>
         static void Advance()
         {
             while (requests.Count > 0)
@@ -295,11 +295,17 @@ namespace AndroidStub
                 }
                 if (request.Next < request.Permissions.Length)
                 {
+                    // The prompt is an activity of the system's: the app's activity under it pauses until it goes.
+                    if (Activities.Top?.LifeState == Activity.State.Resumed)
+                    {
+                        Activities.Top.PerformPause();
+                    }
                     return;
                 }
                 requests.RemoveAt(0);
                 request.Done(request.Results);
             }
+            Activities.Settle();
         }
 
         internal static void Reset()
