@@ -186,6 +186,24 @@ namespace App.Tests
         }
 
         [Fact]
+        public void ThreeWrongSmsCodesSendTheUserBackToSignIn()
+        {
+            using (var phone = new Phone())
+            {
+                phone.Boot();
+                phone.Number("anna");
+                phone.Do("tap buttonConfirm");
+                foreach (var code in new[] { "1111", "2222" })
+                {
+                    phone.Do("type ProvisioningConfirmSMSEditView " + code, "tap ProvisioningConfirmButton", "tap okButton");
+                }
+                var screen = phone.Do("type ProvisioningConfirmSMSEditView 3333", "tap ProvisioningConfirmButton", "screen");
+                Assert.Contains("popupTextView TextView \"Too many wrong codes. Please try again later.\"", screen);
+                Assert.Contains("activity: OAuthWebviewActivity", phone.Do("tap okButton", "screen"));
+            }
+        }
+
+        [Fact]
         public void J7_TermsAgreed()
         {
             using (var phone = new Phone())
@@ -221,7 +239,7 @@ namespace App.Tests
                 Assert.DoesNotContain("crash:", phone.Log.ToString());
                 // The restart logs the SDK in with the stored IMS credentials: a measured quality shows only when logged in.
                 phone.Boot();
-                screen = phone.Screen();
+                screen = phone.Do("wait 1000", "screen");
                 Assert.Contains("activity: MainActivity", screen);
                 Assert.Contains("quality_text TextView \"Wi-Fi quality: good\"", screen);
             }
