@@ -20,7 +20,7 @@ namespace App.Tests
     /// booted on the device as ./start does (example/ as a process, with the settings the servers give), driven with
     /// device commands.
     /// </summary>
-    public sealed class Phone : IDisposable
+    public sealed partial class Phone : IDisposable
     {
         public readonly StubServers Servers;
         public readonly string DataDir;
