@@ -105,7 +105,7 @@ namespace App.Tests
             {
                 if (!lines.TryTake(out var line, 30000))
                 {
-                    throw new TimeoutException("the app printed no more:\n" + text);
+                    throw new TimeoutException("the app printed no more:\n" + text + "\nits standard error:\n" + Errors);
                 }
                 if (line.StartsWith(AndroidStub.Device.Help.Substring(0, 12)))
                 {
@@ -144,7 +144,14 @@ namespace App.Tests
             {
                 return;
             }
-            app.StandardInput.WriteLine("quit");
+            try
+            {
+                app.StandardInput.WriteLine("quit");
+            }
+            catch (IOException)
+            {
+                // The app has ended already.
+            }
             if (!app.WaitForExit(10000))
             {
                 app.Kill(true);
