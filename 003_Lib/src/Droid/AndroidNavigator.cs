@@ -224,8 +224,7 @@ namespace Lib.Droid
 
         public void ShowUnlinkSuccessfulScreen(bool finishAll = true)
         {
-            // Unlike the other screens this does not refresh the context first, so it starts from
-            // the last stored activity.
+            RefreshContext();
             context.StartActivity(UnlinkSuccessfulScreen);
             if (finishAll)
             {
@@ -262,8 +261,7 @@ namespace Lib.Droid
 
         public void ShowBusyScreen()
         {
-            // Uses the last stored activity without refreshing, so a screen shown before must
-            // already have set it.
+            RefreshContext();
             context.StartActivity(BusyScreen);
         }
 
