@@ -1,0 +1,249 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace App.Tests
+{
+    /// <summary>Device management, menu screens and background jobs (J9, J21-J27) on a provisioned app.</summary>
+    public class ManagementTests
+    {
+        const string TcVersion = "./GalvorioExt/OpenApi/CustomerService/TcVersion";
+
+        /// <summary>Boots anna's provisioned app and answers the microphone prompt of the keypad.</summary>
+        static Phone Started(bool microphone = false)
+        {
+            var phone = Phone.Provisioned();
+            phone.Boot();
+            phone.Do(microphone ? "allow" : "deny");
+            return phone;
+        }
+
+        /// <summary>Changes the run's data file, which the SDK stand-in reads at each question.</summary>
+        static void Data(Phone phone, System.Action<JsonNode> edit)
+        {
+            var data = JsonNode.Parse(File.ReadAllText(phone.DataFile));
+            edit(data);
+            File.WriteAllText(phone.DataFile, data.ToJsonString());
+        }
+
+        static string[] Linked(Phone phone, string user)
+        {
+            lock (phone.Servers.Dms)
+            {
+                return phone.Servers.Dms.FindUser(user).Lines[0].Devices.Select(d => d.Name).ToArray();
+            }
+        }
+
+        /// <summary>Dials 022000002 on the keypad.</summary>
+        static string Call(Phone phone)
+        {
+            foreach (var digit in "022000002")
+            {
+                phone.Do("key " + digit);
+            }
+            return phone.Do("tap call_btn", "wait 2500", "screen");
+        }
+
+        [Fact]
+        public void J9_UnlinkFromTheSettingsAccountRow()
+        {
+            using (var phone = Started())
+            {
+                phone.Do("menu settingsMenu", "tap settingsAccountLayout");
+                var screen = phone.SignIn("anna", "anna-pass");
+                Assert.Contains("activity: UnlinkAppManagementActivity", screen);
+                Assert.Contains("row 0: Samsung SM-T580 | +32470000001", screen);
+                Assert.Contains("row 1: Samsung SM-G930F | +32470123456", screen);
+                screen = phone.Do("tap device_UnlinkButton 0", "screen");
+                Assert.Contains("popupTextView TextView \"Unlink the app on Samsung SM-T580?\"", screen);
+                screen = phone.Do("tap okButton", "screen");
+                Assert.Contains("activity: UnlinkedAppSuccessfulActivity", screen);
+                Assert.Contains("UnlinkedConfirmationText TextView \"The app on Samsung SM-T580 has been unlinked.\"", screen);
+                Assert.DoesNotContain("NextButtonIndication", screen);
+                Assert.DoesNotContain("Samsung || SM-T580", Linked(phone, "anna"));
+                screen = phone.Do("tap NextButton", "screen");
+                Assert.Contains("activity: UnlinkAppManagementActivity", screen);
+                Assert.DoesNotContain("row 1:", screen);
+                Assert.Contains("activity: SettingsActivity", phone.Do("back", "screen"));
+            }
+        }
+
+        [Fact]
+        public void J9_UnlinkWhenLinkingIsNotPossibleThenLink()
+        {
+            using (var phone = new Phone())
+            {
+                phone.Boot();
+                phone.Number("carla");
+                phone.Do("tap provisioning_linking_not_possible_unlink", "tap device_UnlinkButton 0", "tap cancelButton");
+                Assert.Contains("Motorola || Moto G", Linked(phone, "carla"));
+                var screen = phone.Do("tap device_UnlinkButton 0", "tap okButton", "screen");
+                Assert.Contains("activity: UnlinkedAppSuccessfulActivity", screen);
+                Assert.Contains("NextButtonIndication TextView \"Tap Next to link this app.\"", screen);
+                Assert.Empty(Linked(phone, "carla"));
+                screen = phone.Do("tap NextButton", "screen");
+                Assert.Contains("activity: ProvisioningLinkingConfirmedActivity", screen);
+                Assert.Contains("confirmationNumberLabel TextView \"032000003\"", screen);
+            }
+        }
+
+        [Fact]
+        public void J21_SettingsSwitchesAreKeptAfterARestart()
+        {
+            using (var phone = Started())
+            {
+                var screen = phone.Do("menu settingsMenu", "screen");
+                Assert.Contains("displayNumberSwitch Switch \"Show my number\" checked=true", screen);
+                Assert.Contains("evaluateQualitySwitch Switch \"Rate calls\" checked=true", screen);
+                Assert.Contains("settingsPhoneNumberText TextView \"+32470123456\"", screen);
+                phone.Do("tap displayNumberSwitch", "tap evaluateQualitySwitch");
+                phone.Boot();
+                screen = phone.Do("deny", "menu settingsMenu", "screen");
+                Assert.Contains("displayNumberSwitch Switch \"Show my number\" checked=false", screen);
+                Assert.Contains("evaluateQualitySwitch Switch \"Rate calls\" checked=false", screen);
+            }
+        }
+
+        [Fact]
+        public void J22_QualityControlWithWifiOnOffAndBehindACaptivePortal()
+        {
+            using (var phone = Started())
+            {
+                var screen = phone.Do("menu qualityControlMenu", "wait 1500", "screen");
+                Assert.Contains("wifiConnectionImageView ImageView src=quality_pass", screen);
+                Assert.Contains("internetAccessImageView ImageView src=quality_pass", screen);
+                Assert.Contains("networkQualityImageView ImageView src=quality_pass\nnetworkStatus TextView \"Good\"", screen);
+
+                screen = phone.Do("back", "wifi off", "menu qualityControlMenu", "screen");
+                Assert.Contains("wifiConnectionImageView ImageView src=quality_fail\nwifiStatus TextView \"No connection\"", screen);
+                Assert.DoesNotContain("internetView", screen);
+
+                // A portal answers the connectivity check with a page instead of 204.
+                phone.Settings["CaptivePortalTestUrl"] = phone.Servers.HttpUrl + "/";
+                phone.Boot();
+                screen = phone.Do("deny", "wait 2000", "menu qualityControlMenu", "wait 500", "screen");
+                Assert.Contains("internetAccessImageView ImageView src=quality_fail\ninternetConnectionStatus TextView \"This Wi-Fi network asks you to sign in first\"", screen);
+                Assert.DoesNotContain("networkView", screen);
+            }
+        }
+
+        [Fact]
+        public void J23_HelpAndAbout()
+        {
+            using (var phone = Started())
+            {
+                Assert.Contains("opened: http://help.example/help", phone.Do("menu helpMenu", "tap helpLayout"));
+                var screen = phone.Do("back", "menu aboutMenu", "screen");
+                Assert.Contains("appVersionLabel TextView \"V 2.3.1\"", screen);
+                screen = phone.Do("tap conditionsButton", "screen");
+                Assert.Contains("activity: ProvisioningTermsAndConditionsActivity", screen);
+                Assert.Contains("buttonTermsOk Button \"OK\"", screen);
+                Assert.DoesNotContain("buttonTermsAgree", screen);
+                Assert.Contains("opened: https://privacy.example/nl/privacy", phone.Do("tap buttonTermsOk", "tap privacyButton"));
+            }
+        }
+
+        [Fact]
+        public void J24_UploadLogsShowsItsResult()
+        {
+            using (var phone = Started())
+            {
+                var screen = phone.Do("menu uploadFileMenu", "wait 300", "screen");
+                Assert.Contains("popupHeaderTextView TextView \"Log upload\"\npopupTextView TextView \"Log upload succeeded\"", screen);
+                Data(phone, data => data["sdk"]["logUpload"] = "failed");
+                screen = phone.Do("tap okButton", "menu uploadFileMenu", "wait 300", "screen");
+                Assert.Contains("popupTextView TextView \"Log upload failed\"", screen);
+            }
+        }
+
+        [Fact]
+        public void J25_OptionalThenForcedUpdate()
+        {
+            using (var phone = Started())
+            {
+                Data(phone, data => data["sdk"]["upgrade"]["result"] = "optional");
+                phone.Boot();
+                var screen = phone.Do("wait 300", "screen");
+                Assert.Contains("activity: MainActivity", screen);
+                Assert.Contains("popupTextView TextView \"A new version of the app is available.\"", screen);
+                Assert.Contains("opened: https://127.0.0.1/app", phone.Do("tap okButton"));
+
+                Data(phone, data => data["sdk"]["upgrade"]["result"] = "forced");
+                screen = phone.Do("deny", "background", "foreground", "wait 300", "screen");
+                Assert.Contains("activity: UpdateActivity", screen);
+                Assert.Contains("opened: https://127.0.0.1/app", phone.Do("tap storeButton"));
+                phone.Boot();
+                Assert.Contains("activity: UpdateActivity", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void J26_UpdatedTermsShownOnReturnToForeground()
+        {
+            using (var phone = Started())
+            {
+                // The first terms version seen after provisioning is taken as accepted (TermsAndConditionsFix); the next one is asked.
+                Data(phone, data => data["sdk"]["dmConfig"][TcVersion] = "4");
+                phone.Do("background", "foreground", "wait 4500");
+                Data(phone, data => data["sdk"]["dmConfig"][TcVersion] = "5");
+                var screen = phone.Do("background", "screen");
+                Assert.StartsWith("home", screen);
+                screen = phone.Do("foreground", "wait 4500", "screen");
+                Assert.Contains("popupHeaderTextView TextView \"Terms and conditions updated\"", screen);
+                screen = phone.Do("tap okButton", "screen");
+                Assert.Contains("activity: ProvisioningTermsAndConditionsActivity", screen);
+                Assert.Contains("activity: MainActivity", phone.Do("tap buttonTermsAgree", "screen"));
+                Assert.DoesNotContain("Terms and conditions updated", phone.Do("background", "foreground", "wait 4500", "screen"));
+            }
+        }
+
+        [Fact]
+        public void J27_PermissionRationales()
+        {
+            using (var phone = Started())
+            {
+                var screen = phone.Screen();
+                Assert.Contains("snackbar_text TextView \"Allow the microphone to make calls.\"", screen);
+                Assert.Contains("permission: android.permission.RECORD_AUDIO", phone.Do("tap OK", "screen"));
+                screen = phone.Do("deny", "row viewPagerTabs 1", "deny", "screen");
+                Assert.Contains("snackbar_text TextView \"Allow access to the call log to see recent calls.\"", screen);
+                screen = phone.Do("row viewPagerTabs 3", "deny", "screen");
+                Assert.Contains("snackbar_text TextView \"Allow access to your contacts to see them here.\"", screen);
+            }
+        }
+
+        [Fact]
+        public void J27_SuspendedDeviceEndsTheCall()
+        {
+            using (var phone = Started(true))
+            {
+                lock (phone.Servers.Dms)
+                {
+                    phone.Servers.Dms.FindUser("anna").Lines[0].Devices.RemoveAll(d => d.Msisdn == "+32470123456");
+                }
+                var screen = Call(phone);
+                Assert.Contains("activity: MainActivity", screen);
+                Assert.Contains("popupTextView TextView \"Calls are not possible for administrative reasons.\"", screen);
+                Assert.Contains("activity: MainActivity", phone.Do("tap okButton", "screen"));
+            }
+        }
+
+        [Fact]
+        public void J27_BadCredentialsSendBackToSignIn()
+        {
+            using (var phone = Started(true))
+            {
+                lock (phone.Servers.Dms)
+                {
+                    phone.Servers.Dms.FindUser("anna").Lines[0].ImsPassword = "changed";
+                }
+                var screen = Call(phone);
+                Assert.Contains("popupTextView TextView \"This app has been unlinked.\"", screen);
+                Assert.Contains("activity: OAuthWebviewActivity", phone.Do("tap okButton", "screen"));
+                phone.Boot();
+                Assert.Contains("activity: OAuthWebviewActivity", phone.Screen());
+            }
+        }
+    }
+}
