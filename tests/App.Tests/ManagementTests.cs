@@ -210,6 +210,9 @@ namespace App.Tests
                 Assert.Contains("snackbar_text TextView \"Allow access to the call log to see recent calls.\"", screen);
                 screen = phone.Do("row viewPagerTabs 3", "deny", "screen");
                 Assert.Contains("snackbar_text TextView \"Allow access to your contacts to see them here.\"", screen);
+                // 112 goes to the phone's own dialer, which needs CALL_PHONE.
+                screen = phone.Do("row viewPagerTabs 0", "key 1", "key 1", "key 2", "tap call_btn", "deny", "screen");
+                Assert.Contains("snackbar_text TextView \"Allow phone calls to call via mobile.\"", screen);
             }
         }
 
