@@ -120,11 +120,19 @@ namespace App.Tests
                 Assert.DoesNotContain("internetView", screen);
 
                 // A portal answers the connectivity check with a page instead of 204.
+                var portalCheck = phone.Settings["CaptivePortalTestUrl"];
                 phone.Settings["CaptivePortalTestUrl"] = phone.Servers.HttpUrl + "/";
                 phone.Boot();
                 screen = phone.Do("deny", "wait 2000", "menu qualityControlMenu", "wait 500", "screen");
                 Assert.Contains("internetAccessImageView ImageView src=quality_fail\ninternetConnectionStatus TextView \"This Wi-Fi network asks you to sign in first\"", screen);
                 Assert.DoesNotContain("networkView", screen);
+
+                // Without an SDK login (its IMS password refused) there is no call quality to check.
+                phone.Settings["CaptivePortalTestUrl"] = portalCheck;
+                Data(phone, data => data["accounts"][0]["lines"][0]["imsPassword"] = "refused");
+                phone.Boot();
+                screen = phone.Do("deny", "menu qualityControlMenu", "wait 500", "screen");
+                Assert.Contains("networkQualityImageView ImageView src=quality_fail\nnetworkStatus TextView \"Not logged in to the call service\"", screen);
             }
         }
 
