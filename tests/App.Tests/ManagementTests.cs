@@ -70,6 +70,24 @@ namespace App.Tests
         }
 
         [Fact]
+        public void UnlinkOfADeviceTheDmsNoLongerHasShowsAnError()
+        {
+            using (var phone = Started())
+            {
+                phone.Do("menu settingsMenu", "tap settingsAccountLayout");
+                phone.SignIn("anna", "anna-pass");
+                lock (phone.Servers.Dms)
+                {
+                    phone.Servers.Dms.FindUser("anna").Lines[0].Devices.RemoveAll(d => d.Msisdn == "+32470000001");
+                }
+                var screen = phone.Do("tap device_UnlinkButton 0", "tap okButton", "screen");
+                Assert.Contains("activity: BusyScreenActivity", screen);
+                Assert.Contains("popupTextView TextView \"The request failed. Please try again later.\"", screen);
+                Assert.Contains("activity: UnlinkAppManagementActivity", phone.Do("tap okButton", "screen"));
+            }
+        }
+
+        [Fact]
         public void J9_UnlinkWhenLinkingIsNotPossibleThenLink()
         {
             using (var phone = new Phone())
