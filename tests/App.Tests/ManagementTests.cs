@@ -11,9 +11,9 @@ namespace App.Tests
         const string TcVersion = "./GalvorioExt/OpenApi/CustomerService/TcVersion";
 
         /// <summary>Boots anna's provisioned app and answers the microphone prompt of the keypad.</summary>
-        static Phone Started(bool microphone = false)
+        static Phone Started(bool microphone = false, System.Action<JsonNode> edit = null)
         {
-            var phone = Phone.Provisioned();
+            var phone = Phone.Provisioned(edit);
             phone.Boot();
             phone.Do(microphone ? "allow" : "deny");
             return phone;
@@ -48,10 +48,16 @@ namespace App.Tests
         [Fact]
         public void J9_UnlinkFromTheSettingsAccountRow()
         {
-            using (var phone = Started())
+            // Anna has a second fixed line, with no app on it.
+            var line = "{\"phoneNumberId\":\"092000001\",\"allowed\":2,\"imsAccount\":\"+3292000001\",\"imsPassword\":\"ims-anna-2\"}";
+            using (var phone = Started(false, data => data["accounts"][0]["lines"].AsArray().Add(JsonNode.Parse(line))))
             {
                 phone.Do("menu settingsMenu", "tap settingsAccountLayout");
                 var screen = phone.SignIn("anna", "anna-pass");
+                Assert.Contains("activity: ProvisioningChooseLandLineActivity", screen);
+                Assert.Contains("row 1: 092000001 | 0 app(s) linked", screen);
+                Assert.Contains("buttonSelect Button \"Select\" enabled=false", phone.Do("row 1", "screen"));
+                screen = phone.Do("row 0", "tap buttonSelect", "screen");
                 Assert.Contains("activity: UnlinkAppManagementActivity", screen);
                 Assert.Contains("row 0: Samsung SM-T580 | +32470000001", screen);
                 Assert.Contains("row 1: Samsung SM-G930F | +32470123456", screen);
@@ -65,7 +71,7 @@ namespace App.Tests
                 screen = phone.Do("tap NextButton", "screen");
                 Assert.Contains("activity: UnlinkAppManagementActivity", screen);
                 Assert.DoesNotContain("row 1:", screen);
-                Assert.Contains("activity: SettingsActivity", phone.Do("back", "screen"));
+                Assert.Contains("activity: ProvisioningChooseLandLineActivity", phone.Do("back", "screen"));
             }
         }
 
