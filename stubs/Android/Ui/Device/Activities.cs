@@ -32,12 +32,15 @@ namespace AndroidStub
         /// <summary>Web pages loading (their requests run without a thread of their own).</summary>
         internal static int Loading;
 
-        /// <summary>Thread-pool threads at work (the app's requests and polls run on them), besides the caller.</summary>
-        static int Busy()
+        /// <summary>Thread-pool threads the host (e.g. a test runner) kept at work before the app booted: not the app's.</summary>
+        internal static int HostBusy;
+
+        /// <summary>Thread-pool threads at work (the app's requests and polls run on them), besides the caller and the host's.</summary>
+        internal static int Busy()
         {
             ThreadPool.GetMaxThreads(out var max, out _);
             ThreadPool.GetAvailableThreads(out var available, out _);
-            return max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+            return max - available - HostBusy - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
         }
 
         /// <summary>Waits until the app has been quiet for a spell: nothing run on the main thread, no thread-pool work,

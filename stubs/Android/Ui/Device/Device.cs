@@ -38,6 +38,7 @@ namespace AndroidStub
         {
             if (Current == null)
             {
+                MainThread.HostBusy = MainThread.Busy();
                 Looper.UncaughtException += e => AndroidStub.Screen.Note("crash: " + Describe(e));
             }
             else
