@@ -85,8 +85,6 @@ namespace App.Droid.Fragments
             if (grantResults.Length != 0)
             {
                 permissionManager.PermissionsResult(this, permissions, grantResults);
-                AndroidContactsProvider.RefreshContacts = true;
-                RefreshContacts();
             }
         }
 

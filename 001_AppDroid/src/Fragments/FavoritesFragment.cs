@@ -75,8 +75,6 @@ namespace App.Droid.Fragments
             if (grantResults.Length != 0)
             {
                 permissionManager.PermissionsResult(this, permissions, grantResults);
-                AndroidContactsProvider.RefreshFavorites = true;
-                RefreshFavorites();
             }
         }
 

@@ -74,8 +74,6 @@ namespace App.Droid.Fragments
             if (grantResults.Length != 0)
             {
                 permissionManager.PermissionsResult(this, permissions, grantResults);
-                AndroidContactsProvider.RefreshRecents = true;
-                RefreshRecents();
             }
         }
 
