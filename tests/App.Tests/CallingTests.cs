@@ -236,13 +236,10 @@ namespace App.Tests
         public void J14_NotificationEndsTheCall()
         {
             Connected("022123456");
-            var notification = AndroidStub.Phone.Notifications.Values.Single();
-            Assert.Equal("Call in progress", notification.ContentText);
-            notification.Actions.Single().ActionIntent.Send();
-            var screen = phone.Run("wait 500", "screen");
+            Assert.Contains("notification 1: Talbetor: Call in progress [End call]", phone.Run("notification"));
+            var screen = phone.Run("notification End call", "wait 500", "screen");
             Assert.DoesNotContain("activity: CallViewActivity", screen);
             Assert.Empty(AndroidStub.Phone.Notifications);
-            phone.Run("tap closeImageButton");
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace AndroidStub
     public class Device
     {
         public const string Help = "commands: screen | tap ID [N]|TEXT | longtap ID [N] | type ID TEXT | row [ID] N | back | menu ITEM | key C | allow | deny"
-            + " | start ACTIVITY|ACTION [URI] | send ACTION [KEY=VALUE ...] | wifi on|off [RSSI] | background | foreground | wait MS | quit";
+            + " | start ACTIVITY|ACTION [URI] | send ACTION [KEY=VALUE ...] | wifi on|off [RSSI] | notification [ACTION] | background | foreground | wait MS | quit";
 
         readonly Assembly app;
         Type launcher;
@@ -158,6 +158,7 @@ namespace AndroidStub
                 case "start": return Do(() => Start(rest));
                 case "send": return Do(() => Send(words));
                 case "wifi": return Do(() => Wifi(words));
+                case "notification": return Do(() => PullDown(rest));
                 case "background":
                     return Do(() =>
                     {
@@ -180,6 +181,22 @@ namespace AndroidStub
                 case "help": return Help + "\n";
                 default: return "error: unknown command '" + words[0] + "'\n" + Help + "\n";
             }
+        }
+
+        /// <summary>The notification shade: each notification listed, or the action with that title tapped.</summary>
+        static string PullDown(string action)
+        {
+            if (action == "")
+            {
+                return string.Concat(Phone.Notifications.Select(n => "notification " + n.Key + ": " + n.Value + "\n"));
+            }
+            var tapped = Phone.Notifications.Values.SelectMany(n => n.Actions).FirstOrDefault(a => a.Title == action);
+            if (tapped == null)
+            {
+                return "error: no notification action '" + action + "'";
+            }
+            tapped.ActionIntent.Send();
+            return null;
         }
 
         /// <summary>The views the user can reach: those of the dialog on top, else of the snackbars and the activity.</summary>
