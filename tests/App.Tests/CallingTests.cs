@@ -91,7 +91,16 @@ namespace App.Tests
 
         public void Dispose()
         {
+            // The app stays in this process: in the background it stops its quality checks.
+            Device.Run("background");
             Servers.Dispose();
+            try
+            {
+                Directory.Delete(dir, true);
+            }
+            catch (IOException)
+            {
+            }
         }
     }
 
@@ -116,7 +125,7 @@ namespace App.Tests
         [Fact]
         public void J10_KeypadFormatsDeletesAndTakesTheLongPresses()
         {
-            phone.Run("row viewPagerTabs 0", "longtap remove_btn", "tap bu_zero", "tap bu_four", "tap bu_seven", "tap bu_five", "tap bu_one", "tap bu_two");
+            phone.Run("row viewPagerTabs 0", "longtap remove_btn", "tap bu_zero", "tap bu_four", "key 7", "key 5", "tap bu_one", "tap bu_two");
             Assert.Contains("callEditText TextView \"0475 12\"", phone.Run("screen"));
             Assert.Contains("callEditText TextView \"0475 1\"", phone.Run("tap remove_btn", "screen"));
             Assert.Contains("callEditText TextView \"+\"", phone.Run("longtap remove_btn", "longtap bu_zero", "screen"));
