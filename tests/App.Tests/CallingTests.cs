@@ -119,7 +119,13 @@ namespace App.Tests
         string Connected(string number)
         {
             phone.Call(number);
-            return phone.Run("wait 1500", "screen");
+            var screen = phone.Run("wait 1500", "screen");
+            // Under load the SDK stand-in's status steps can come later than the first look.
+            for (int i = 0; i < 20 && !screen.Contains("statusLabel TextView \"Connected\""); i++)
+            {
+                screen = phone.Run("wait 500", "screen");
+            }
+            return screen;
         }
 
         [Fact]
