@@ -1,10 +1,6 @@
-using Android.OS;
-using Android.Views;
 using Android.Widget;
 using App.Droid.Adapters;
-using Lib.Common;
 using Lib.Droid;
-using Lib.Droid.Permissions;
 using System;
 
 namespace App.Droid.Fragments
@@ -14,12 +10,9 @@ namespace App.Droid.Fragments
     /// tapping one calls its number, or offers a chooser when it has several. The list is rebuilt
     /// when AndroidContactsProvider.RefreshContacts has been set.
     /// </summary>
-    public class ContactsFragment : ViewPagerFragment
+    public class ContactsFragment : ListTabFragment
     {
-        ListView contactsListView;
         ContactListViewAdapter adapter;
-        IPermissionManager permissionManager;
-        ISnackbarHelper snackbarHelper;
 
         public ContactsFragment()
         {
@@ -31,44 +24,25 @@ namespace App.Droid.Fragments
             IsSearchable(true);
         }
 
-        public override void OnRealAttach(Android.App.Activity activity)
+        protected override int Tab => 3;
+
+        protected override string Permission => Android.Manifest.Permission.ReadContacts;
+
+        protected override bool Stale
         {
-            base.OnRealAttach(activity);
-            (activity as MainActivity).Fragments[3] = this;
-            permissionManager = IoC.Current.Resolve<IPermissionManager>();
-            snackbarHelper = IoC.Current.Resolve<ISnackbarHelper>();
+            get { return AndroidContactsProvider.RefreshContacts; }
+            set { AndroidContactsProvider.RefreshContacts = value; }
         }
 
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        protected override void Rebuild()
         {
-            if (currentView == null)
-            {
-                contactsListView = new ListView(context);
-                // The adapter is replaced on every refresh, so the handler looks it up when a row
-                // is tapped.
-                contactsListView.ItemClick += (sender, e) => adapter.OnContactItemClick(sender, e);
-                currentView = contactsListView;
-                AndroidContactsProvider.RefreshContacts = true;
-            }
-
-            RefreshContacts();
-            return currentView;
+            adapter = new ContactListViewAdapter(context);
+            listView.Adapter = adapter;
         }
 
-        public override void OnResume()
+        protected override void OnItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            base.OnResume();
-            RefreshContacts();
-        }
-
-        void RefreshContacts()
-        {
-            if (contactsListView != null && AndroidContactsProvider.RefreshContacts)
-            {
-                AndroidContactsProvider.RefreshContacts = false;
-                adapter = new ContactListViewAdapter(context);
-                contactsListView.Adapter = adapter;
-            }
+            adapter.OnContactItemClick(sender, e);
         }
 
         public override void SearchChanged(string text)
@@ -77,31 +51,6 @@ namespace App.Droid.Fragments
             {
                 adapter.SearchContacts(text);
             }
-        }
-
-        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults)
-        {
-            // An empty result array means the request was interrupted, so it is not forwarded.
-            if (grantResults.Length != 0)
-            {
-                permissionManager.PermissionsResult(this, permissions, grantResults);
-            }
-        }
-
-        public override void SetActive()
-        {
-            base.SetActive();
-            // A tab can be selected before the pager has attached it; the services come with the
-            // attach.
-            if (snackbarHelper != null)
-            {
-                snackbarHelper.HideSnackbar();
-            }
-            if (permissionManager != null)
-            {
-                permissionManager.PermissionCheck(this, Android.Manifest.Permission.ReadContacts);
-            }
-            RefreshContacts();
         }
     }
 }
