@@ -229,7 +229,11 @@ namespace Stubs.Servers
                 return Ack("ERROR_CREDENTIALS");
             }
             if (order.Checks++ == 0) return Ack("Status", "PENDING");
-            if (!order.Line.Devices.Contains(order.Device)) order.Line.Devices.Add(order.Device);
+            if (!order.Line.Devices.Contains(order.Device))
+            {
+                order.Line.Devices.Add(order.Device);
+                data.Save();
+            }
             return Ack("Status", "ACTIVE", "imsAccount", order.Line.ImsAccount, "imsPassword", Encrypt(order.Line.ImsPassword));
         }
 
@@ -281,6 +285,7 @@ namespace Stubs.Servers
             unlinkOrders.Remove(deviceId);
             line.Devices.RemoveAll(d => d.Id == deviceId);
             orders.Remove(deviceId);
+            data.Save();
             return Ack(null);
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the operator's servers, as a program: serves on fixed ports of 127.0.0.1 and prints the settings
 // (environment variables) that point the app at it.
 // Usage: dotnet run --project stubs/Servers -- [data file, default $STUB_DATA] [file to write the settings to]
+//        [state file: the linked devices, kept from one run to the next]
 using System;
 using System.IO;
 using System.Linq;
@@ -21,7 +22,8 @@ namespace Stubs.Servers
             var iv = Environment.GetEnvironmentVariable("GalvorioAESIVString") ?? "SampleGalvorioIV";
             var localKey = Environment.GetEnvironmentVariable("LocalAESKeyString") ?? "SampleLocalKey16";
 
-            using (var servers = new StubServers(dataFile, key, iv))
+            var stateFile = args.Length > 2 ? args[2] : null;
+            using (var servers = new StubServers(dataFile, key, iv, stateFile))
             {
                 servers.Start(HttpPort, HttpsPort, StunPort);
                 var settings = servers.Settings();

@@ -1,10 +1,12 @@
 // Stand-in for the operator's customer records: the run's data file (STUB_DATA), sections "accounts", "terms"
-// and "specialNumbers". The file is read once; links and unlinks change the copy held in memory.
+// and "specialNumbers". The file is read once; links and unlinks change the copy held in memory, which is written to
+// StateFile when one is given (./start keeps it beside the app's data) and read from there at the next start.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 
 namespace Stubs.Servers
 {
@@ -16,10 +18,25 @@ namespace Stubs.Servers
         /// <summary>{ "version": "2", "list": [ { "number", "number_regex", "action" } ] }</summary>
         public JsonObject SpecialNumbers = new JsonObject();
 
-        public static StubData Load(string path)
+        /// <summary>Where the changed data is kept between runs; null keeps it in memory only.</summary>
+        [JsonIgnore]
+        public string StateFile;
+
+        private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true, IncludeFields = true };
+
+        /// <summary>The state file of an earlier run when there is one, else the data file.</summary>
+        public static StubData Load(string path, string stateFile = null)
         {
-            var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true, IncludeFields = true };
-            return JsonSerializer.Deserialize<StubData>(File.ReadAllText(path), options);
+            var data = JsonSerializer.Deserialize<StubData>(File.ReadAllText(File.Exists(stateFile) ? stateFile : path), Options);
+            data.StateFile = stateFile;
+            return data;
+        }
+
+        public void Save()
+        {
+            if (StateFile == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(StateFile)));
+            File.WriteAllText(StateFile, JsonSerializer.Serialize(this, Options));
         }
     }
 

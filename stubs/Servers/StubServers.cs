@@ -38,11 +38,12 @@ namespace Stubs.Servers
         public string HttpsUrl { get; private set; }
         public int StunPort { get { return stun.Port; } }
 
-        public StubServers(string dataFile, string aesKey, string aesIv)
+        /// <summary>stateFile, when given, keeps the linked devices from one run to the next.</summary>
+        public StubServers(string dataFile, string aesKey, string aesIv, string stateFile = null)
         {
             this.aesKey = aesKey;
             this.aesIv = aesIv;
-            Dms = new Dms(StubData.Load(dataFile), aesKey, aesIv);
+            Dms = new Dms(StubData.Load(dataFile, stateFile), aesKey, aesIv);
             SignIn = new SignIn(Dms);
         }
 
