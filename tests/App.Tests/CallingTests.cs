@@ -42,13 +42,18 @@ namespace App.Tests
             Environment.SetEnvironmentVariable("ANDROID_DATA_DIR", Path.Combine(dir, "data"));
             Device = new Device(typeof(App.Droid.MainApplication).Assembly);
             Device.Boot();
-            Run("type user anna", "type password anna-pass", "tap Sign in", "type editTextPhoneNumber 0470123456", "tap buttonNext", "tap okButton", "tap buttonConfirm");
+            Until("editTextPhoneNumber", "type user anna", "type password anna-pass", "tap Sign in");
+            Until("buttonConfirm", "type editTextPhoneNumber 0470123456", "tap buttonNext", "tap okButton");
+            Until("ProvisioningConfirmSMSEditView", "tap buttonConfirm");
             string sms;
             lock (Servers.Dms)
             {
                 sms = System.Text.RegularExpressions.Regex.Match(Servers.Dms.Sms.Last(), @"(\d+)\D*$").Groups[1].Value;
             }
-            Run("type ProvisioningConfirmSMSEditView " + sms, "tap ProvisioningConfirmButton", "tap buttonTermsAgree", "tap provisioning_begin_using_the_app_button", "allow");
+            Until("buttonTermsAgree", "type ProvisioningConfirmSMSEditView " + sms, "tap ProvisioningConfirmButton");
+            Until("provisioning_begin_using_the_app_button", "tap buttonTermsAgree");
+            Until("permission:", "tap provisioning_begin_using_the_app_button");
+            Run("allow");
         }
 
         /// <summary>Runs the device commands in turn; gives what they printed.</summary>
@@ -57,6 +62,18 @@ namespace App.Tests
             var output = string.Concat(commands.Select(command => Device.Run(command)));
             if (Environment.GetEnvironmentVariable("CALLING_LOG") != null) File.AppendAllText(Environment.GetEnvironmentVariable("CALLING_LOG"), "> " + string.Join(" ; ", commands) + "\n" + output);
             return output;
+        }
+
+        /// <summary>Runs the commands, then looks at the screen each half second until it shows <paramref name="expected"/>
+        /// (20 s at most), as the servers' and the SDK stand-in's answers come late under load; gives the last screen.</summary>
+        public string Until(string expected, params string[] commands)
+        {
+            var screen = Run(commands.Append("screen").ToArray());
+            for (int i = 0; i < 40 && !screen.Contains(expected); i++)
+            {
+                screen = Run("wait 500", "screen");
+            }
+            return screen;
         }
 
         /// <summary>Back to the empty keypad: ends a call left by a failed test, closes dialogs and the rating screen.</summary>
@@ -119,13 +136,7 @@ namespace App.Tests
         string Connected(string number)
         {
             phone.Call(number);
-            var screen = phone.Run("wait 1500", "screen");
-            // Under load the SDK stand-in's status steps can come later than the first look.
-            for (int i = 0; i < 20 && !screen.Contains("statusLabel TextView \"Connected\""); i++)
-            {
-                screen = phone.Run("wait 500", "screen");
-            }
-            return screen;
+            return phone.Until("statusLabel TextView \"Connected\"");
         }
 
         [Fact]
@@ -194,7 +205,7 @@ namespace App.Tests
             }
             finally
             {
-                phone.Run("wifi on -55", "wait 1500");
+                phone.Until("\"Wi-Fi quality: good\"", "wifi on -55");
             }
         }
 
@@ -202,8 +213,7 @@ namespace App.Tests
         public void J11_CallScreenStatusDurationMuteHoldSpeakerAndKeypad()
         {
             Assert.Matches("statusLabel TextView \"(Ringing...|Connected)\"", phone.Call("022123456"));
-            var screen = phone.Run("wait 1500", "screen");
-            Assert.Contains("statusLabel TextView \"Connected\"", screen);
+            var screen = phone.Until("statusLabel TextView \"Connected\"", "wait 1500");
             Assert.Matches("durationText TextView \"00:0[1-9]\"", screen);
             phone.Run("tap microphoneButton");
             Assert.True(Sdk.LastCall.Muted);
@@ -228,7 +238,9 @@ namespace App.Tests
         public void J12_HandoverToMobileDialsTheHandoverNumber()
         {
             AndroidStub.Phone.Grant("android.permission.CALL_PHONE");
-            Assert.Contains("mobileButton ImageButton src=mobile_hand_over\n", Connected("022123456"));
+            Connected("022123456");
+            // The audio QoS results, which offer the handover, follow the connected status.
+            Assert.Contains("mobileButton ImageButton src=mobile_hand_over\n", phone.Until("mobileButton ImageButton src=mobile_hand_over\n"));
             var output = phone.Run("tap mobileButton", "tap okButton");
             Assert.Contains("opened: tel:+32400000001", output);
             phone.Run("tap endCallButton", "tap closeImageButton");
@@ -283,14 +295,14 @@ namespace App.Tests
             Assert.Contains("quality_text TextView\n", screen);
             Assert.DoesNotContain("quality_color", screen);
             // Back on Wi-Fi, the STUN check against the sites of the DM config rates the link.
-            Assert.Contains("quality_text TextView \"Wi-Fi quality: good\"", phone.Run("wifi on -55", "wait 1500", "screen"));
+            Assert.Contains("quality_text TextView \"Wi-Fi quality: good\"", phone.Until("\"Wi-Fi quality: good\"", "wifi on -55"));
         }
 
         [Fact]
         public void FailedCall_BusyCalleeShowsItsSipCause()
         {
             phone.Call("022999486");
-            var screen = phone.Run("wait 3000", "screen");
+            var screen = phone.Until("popupTextView");
             Assert.Contains("popupTextView TextView \"This number cannot be reached (486).\"", screen);
             phone.Run("tap okButton");
         }
@@ -306,7 +318,7 @@ namespace App.Tests
             try
             {
                 Assert.Contains("activity: CallViewActivity", phone.Call("022123456"));
-                var screen = phone.Run("wait 3500", "screen");
+                var screen = phone.Until("popupTextView");
                 Assert.DoesNotContain("activity: CallViewActivity", screen);
                 Assert.Contains("popupTextView TextView \"Something went wrong.\"", screen);
                 phone.Run("tap okButton");

@@ -13,10 +13,7 @@ namespace App.Tests
         {
             var phone = Phone.Provisioned(data => data["device"]["permissions"] = new JsonArray(permissions.Select(p => (JsonNode)("android.permission." + p)).ToArray()));
             phone.Boot();
-            for (int i = 0; i < 40 && !phone.Screen().Contains("\"Wi-Fi quality: good\""); i++)
-            {
-                phone.Do("wait 500");
-            }
+            phone.Until("\"Wi-Fi quality: good\"");
             return phone;
         }
 

@@ -10,12 +10,13 @@ namespace App.Tests
     {
         const string TcVersion = "./GalvorioExt/OpenApi/CustomerService/TcVersion";
 
-        /// <summary>Boots anna's provisioned app and answers the microphone prompt of the keypad.</summary>
+        /// <summary>Boots anna's provisioned app and answers the microphone prompt of the keypad; back once the keypad
+        /// shows the Wi-Fi quality, which needs the SDK's login.</summary>
         static Phone Started(bool microphone = false, System.Action<JsonNode> edit = null)
         {
             var phone = Phone.Provisioned(edit);
             phone.Boot();
-            phone.Do(microphone ? "allow" : "deny");
+            phone.Until("\"Wi-Fi quality: good\"", microphone ? "allow" : "deny");
             return phone;
         }
 
@@ -35,14 +36,14 @@ namespace App.Tests
             }
         }
 
-        /// <summary>Dials 022000002 on the keypad.</summary>
+        /// <summary>Dials 022000002 on the keypad, up to the dialog that ends the call.</summary>
         static string Call(Phone phone)
         {
             foreach (var digit in "022000002")
             {
                 phone.Do("key " + digit);
             }
-            return phone.Do("tap call_btn", "wait 2500", "screen");
+            return phone.Until("popupTextView", "tap call_btn");
         }
 
         [Fact]
@@ -134,7 +135,7 @@ namespace App.Tests
         {
             using (var phone = Started())
             {
-                var screen = phone.Do("menu qualityControlMenu", "wait 1500", "screen");
+                var screen = phone.Until("networkStatus TextView", "menu qualityControlMenu");
                 Assert.Contains("wifiConnectionImageView ImageView src=quality_pass", screen);
                 Assert.Contains("internetAccessImageView ImageView src=quality_pass", screen);
                 Assert.Contains("networkQualityImageView ImageView src=quality_pass\nnetworkStatus TextView \"Good\"", screen);
@@ -147,7 +148,7 @@ namespace App.Tests
                 var portalCheck = phone.Settings["CaptivePortalTestUrl"];
                 phone.Settings["CaptivePortalTestUrl"] = phone.Servers.HttpUrl + "/";
                 phone.Boot();
-                screen = phone.Do("deny", "wait 2000", "menu qualityControlMenu", "wait 500", "screen");
+                screen = phone.Until("internetConnectionStatus TextView", "deny", "wait 2000", "menu qualityControlMenu");
                 Assert.Contains("internetAccessImageView ImageView src=quality_fail\ninternetConnectionStatus TextView \"This Wi-Fi network asks you to sign in first\"", screen);
                 Assert.DoesNotContain("networkView", screen);
 
@@ -155,7 +156,7 @@ namespace App.Tests
                 phone.Settings["CaptivePortalTestUrl"] = portalCheck;
                 Data(phone, data => data["accounts"][0]["lines"][0]["imsPassword"] = "refused");
                 phone.Boot();
-                screen = phone.Do("deny", "menu qualityControlMenu", "wait 500", "screen");
+                screen = phone.Until("networkStatus TextView", "deny", "menu qualityControlMenu");
                 Assert.Contains("networkQualityImageView ImageView src=quality_fail\nnetworkStatus TextView \"Not logged in to the call service\"", screen);
             }
         }
@@ -181,10 +182,10 @@ namespace App.Tests
         {
             using (var phone = Started())
             {
-                var screen = phone.Do("menu uploadFileMenu", "wait 300", "screen");
+                var screen = phone.Until("popupTextView", "menu uploadFileMenu");
                 Assert.Contains("popupHeaderTextView TextView \"Log upload\"\npopupTextView TextView \"Log upload succeeded\"", screen);
                 Data(phone, data => data["sdk"]["logUpload"] = "failed");
-                screen = phone.Do("tap okButton", "menu uploadFileMenu", "wait 300", "screen");
+                screen = phone.Until("popupTextView", "tap okButton", "menu uploadFileMenu");
                 Assert.Contains("popupTextView TextView \"Log upload failed\"", screen);
             }
         }
@@ -196,13 +197,13 @@ namespace App.Tests
             {
                 Data(phone, data => data["sdk"]["upgrade"]["result"] = "optional");
                 phone.Boot();
-                var screen = phone.Do("wait 300", "screen");
+                var screen = phone.Until("popupTextView");
                 Assert.Contains("activity: MainActivity", screen);
                 Assert.Contains("popupTextView TextView \"A new version of the app is available.\"", screen);
                 Assert.Contains("opened: https://127.0.0.1/app", phone.Do("tap okButton"));
 
                 Data(phone, data => data["sdk"]["upgrade"]["result"] = "forced");
-                screen = phone.Do("deny", "background", "foreground", "wait 300", "screen");
+                screen = phone.Until("activity: UpdateActivity", "deny", "background", "foreground");
                 Assert.Contains("activity: UpdateActivity", screen);
                 Assert.Contains("opened: https://127.0.0.1/app", phone.Do("tap storeButton"));
                 phone.Boot();
@@ -221,7 +222,7 @@ namespace App.Tests
                 Data(phone, data => data["sdk"]["dmConfig"][TcVersion] = "5");
                 var screen = phone.Do("background", "screen");
                 Assert.StartsWith("home", screen);
-                screen = phone.Do("foreground", "wait 4500", "screen");
+                screen = phone.Until("popupHeaderTextView", "foreground");
                 Assert.Contains("popupHeaderTextView TextView \"Terms and conditions updated\"", screen);
                 screen = phone.Do("tap okButton", "screen");
                 Assert.Contains("activity: ProvisioningTermsAndConditionsActivity", screen);

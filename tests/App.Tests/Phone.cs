@@ -98,6 +98,18 @@ namespace App.Tests
             return Do("screen");
         }
 
+        /// <summary>Runs the commands, then looks at the screen each half second until it shows <paramref name="expected"/>
+        /// (20 s at most), as the servers' and the SDK stand-in's answers come late under load; gives the last screen.</summary>
+        public string Until(string expected, params string[] commands)
+        {
+            var screen = Do(commands.Append("screen").ToArray());
+            for (int i = 0; i < 40 && !screen.Contains(expected); i++)
+            {
+                screen = Do("wait 500", "screen");
+            }
+            return screen;
+        }
+
         string Read()
         {
             var text = new StringBuilder();

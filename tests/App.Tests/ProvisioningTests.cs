@@ -239,7 +239,7 @@ namespace App.Tests
                 Assert.DoesNotContain("crash:", phone.Log.ToString());
                 // The restart logs the SDK in with the stored IMS credentials: a measured quality shows only when logged in.
                 phone.Boot();
-                screen = phone.Do("wait 1000", "screen");
+                screen = phone.Until("quality_text TextView \"Wi-Fi quality: good\"");
                 Assert.Contains("activity: MainActivity", screen);
                 Assert.Contains("quality_text TextView \"Wi-Fi quality: good\"", screen);
             }

@@ -35,12 +35,13 @@ namespace AndroidStub
         /// <summary>Thread-pool threads the host (e.g. a test runner) kept at work before the app booted: not the app's.</summary>
         internal static int HostBusy;
 
-        /// <summary>Thread-pool threads at work (the app's requests and polls run on them), besides the caller and the host's.</summary>
+        /// <summary>Thread-pool threads at work (the app's requests and polls run on them), besides the caller and the host's,
+        /// and the work queued for a thread: under load the pool starts it late.</summary>
         internal static int Busy()
         {
             ThreadPool.GetMaxThreads(out var max, out _);
             ThreadPool.GetAvailableThreads(out var available, out _);
-            return max - available - HostBusy - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+            return max - available - HostBusy - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0) + (int)ThreadPool.PendingWorkItemCount;
         }
 
         /// <summary>Waits until the app has been quiet for a spell: nothing run on the main thread, no thread-pool work,
