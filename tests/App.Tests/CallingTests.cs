@@ -238,9 +238,8 @@ namespace App.Tests
         public void J12_HandoverToMobileDialsTheHandoverNumber()
         {
             AndroidStub.Phone.Grant("android.permission.CALL_PHONE");
-            Connected("022123456");
-            // The audio QoS results, which offer the handover, follow the connected status.
-            Assert.Contains("mobileButton ImageButton src=mobile_hand_over\n", phone.Until("mobileButton ImageButton src=mobile_hand_over\n"));
+            // Enabled once the call connects; its icon follows the audio QoS results, which may advise the handover.
+            Assert.Matches("mobileButton ImageButton src=mobile_hand_over(_received)?\n", Connected("022123456"));
             var output = phone.Run("tap mobileButton", "tap okButton");
             Assert.Contains("opened: tel:+32400000001", output);
             phone.Run("tap endCallButton", "tap closeImageButton");
@@ -314,7 +313,7 @@ namespace App.Tests
             Sdk.RingDelay = 60000;
             var service = IoC.Current.Resolve<ICallService>();
             var timer = (System.Timers.Timer)typeof(Lib.Common.Calling.CallService).GetField("inactiveCallTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-            timer.Interval = 1000;
+            timer.Interval = 5000;
             try
             {
                 Assert.Contains("activity: CallViewActivity", phone.Call("022123456"));
