@@ -45,12 +45,7 @@ namespace App.Tests
             Until("editTextPhoneNumber", "type user anna", "type password anna-pass", "tap Sign in");
             Until("buttonConfirm", "type editTextPhoneNumber 0470123456", "tap buttonNext", "tap okButton");
             Until("ProvisioningConfirmSMSEditView", "tap buttonConfirm");
-            string sms;
-            lock (Servers.Dms)
-            {
-                sms = System.Text.RegularExpressions.Regex.Match(Servers.Dms.Sms.Last(), @"(\d+)\D*$").Groups[1].Value;
-            }
-            Until("buttonTermsAgree", "type ProvisioningConfirmSMSEditView " + sms, "tap ProvisioningConfirmButton");
+            Until("buttonTermsAgree", "type ProvisioningConfirmSMSEditView " + Phone.SmsCode(Servers), "tap ProvisioningConfirmButton");
             Until("provisioning_begin_using_the_app_button", "tap buttonTermsAgree");
             Until("permission:", "tap provisioning_begin_using_the_app_button");
             Run("allow");
@@ -64,16 +59,9 @@ namespace App.Tests
             return output;
         }
 
-        /// <summary>Runs the commands, then looks at the screen each half second until it shows <paramref name="expected"/>
-        /// (20 s at most), as the servers' and the SDK stand-in's answers come late under load; gives the last screen.</summary>
         public string Until(string expected, params string[] commands)
         {
-            var screen = Run(commands.Append("screen").ToArray());
-            for (int i = 0; i < 40 && !screen.Contains(expected); i++)
-            {
-                screen = Run("wait 500", "screen");
-            }
-            return screen;
+            return Phone.Until(Run, expected, commands);
         }
 
         /// <summary>Back to the empty keypad: ends a call left by a failed test, closes dialogs and the rating screen.</summary>

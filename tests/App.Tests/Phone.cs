@@ -98,14 +98,19 @@ namespace App.Tests
             return Do("screen");
         }
 
-        /// <summary>Runs the commands, then looks at the screen each half second until it shows <paramref name="expected"/>
-        /// (20 s at most), as the servers' and the SDK stand-in's answers come late under load; gives the last screen.</summary>
         public string Until(string expected, params string[] commands)
         {
-            var screen = Do(commands.Append("screen").ToArray());
+            return Until(Do, expected, commands);
+        }
+
+        /// <summary>Runs the commands, then looks at the screen each half second until it shows <paramref name="expected"/>
+        /// (20 s at most), as the servers' and the SDK stand-in's answers come late under load; gives the last screen.</summary>
+        public static string Until(Func<string[], string> run, string expected, string[] commands)
+        {
+            var screen = run(commands.Append("screen").ToArray());
             for (int i = 0; i < 40 && !screen.Contains(expected); i++)
             {
-                screen = Do("wait 500", "screen");
+                screen = run(new[] { "wait 500", "screen" });
             }
             return screen;
         }
@@ -129,11 +134,11 @@ namespace App.Tests
         }
 
         /// <summary>The code of the last SMS the DMS stand-in sent.</summary>
-        public string SmsCode()
+        public static string SmsCode(StubServers servers)
         {
-            lock (Servers.Dms)
+            lock (servers.Dms)
             {
-                return Regex.Match(Servers.Dms.Sms.Last(), @"(\d+)\D*$").Groups[1].Value;
+                return Regex.Match(servers.Dms.Sms.Last(), @"(\d+)\D*$").Groups[1].Value;
             }
         }
 

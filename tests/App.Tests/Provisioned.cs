@@ -41,7 +41,7 @@ namespace App.Tests
                 phone.Boot();
                 phone.Number("anna");
                 phone.Do("tap buttonConfirm");
-                phone.Do("type ProvisioningConfirmSMSEditView " + phone.SmsCode(), "tap ProvisioningConfirmButton", "tap buttonTermsAgree");
+                phone.Do("type ProvisioningConfirmSMSEditView " + SmsCode(phone.Servers), "tap ProvisioningConfirmButton", "tap buttonTermsAgree");
                 Assert.Contains("activity: MainActivity", phone.Do("tap provisioning_begin_using_the_app_button", "screen"));
                 phone.Quit();
                 lock (phone.Servers.Dms)

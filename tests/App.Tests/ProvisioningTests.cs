@@ -23,7 +23,7 @@ namespace App.Tests
             phone.Boot();
             phone.Number("anna");
             phone.Do("tap buttonConfirm");
-            return phone.Do("type ProvisioningConfirmSMSEditView " + phone.SmsCode(), "tap ProvisioningConfirmButton", "screen");
+            return phone.Do("type ProvisioningConfirmSMSEditView " + Phone.SmsCode(phone.Servers), "tap ProvisioningConfirmButton", "screen");
         }
 
         [Fact]
@@ -176,7 +176,7 @@ namespace App.Tests
                 Assert.Contains("ProvisioningConfirmSMSErrorImageView ImageView src=error", screen);
                 Assert.DoesNotContain("+32470123456", Linked(phone, "anna"));
 
-                screen = phone.Do("type ProvisioningConfirmSMSEditView " + phone.SmsCode(), "tap ProvisioningConfirmButton", "screen");
+                screen = phone.Do("type ProvisioningConfirmSMSEditView " + Phone.SmsCode(phone.Servers), "tap ProvisioningConfirmButton", "screen");
                 Assert.Contains("activity: ProvisioningTermsAndConditionsActivity", screen);
                 Assert.Contains("+32470123456", Linked(phone, "anna"));
                 var preferences = File.ReadAllText(Path.Combine(phone.DataDir, "data", "shared_prefs", "Talbetor.json"));
