@@ -62,6 +62,23 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void QosAdviceKeepsDefaultThresholdsWhenDmHasNone()
+        {
+            IoC.Current.Register(Fake.Of<IWifiHelper>(out _));
+            Sdk.On["GetDMParameter"] = a => "";
+            var qos = new AudioQoSService();
+            AudioQoSResult result = null;
+            qos.SetCallback(r => result = r);
+
+            qos.UpdateDMParameters();
+            var report = (Action<CallQualityResponse>)Sdk.Args[Sdk.Calls.IndexOf("RegisterCallQualityHandler")][0];
+            report(new CallQualityResponse { Delay = 50, Jitter = 20, Packetloss = 1 });
+
+            Assert.Equal(NetworkQuality.GOOD, result.Quality);
+            Assert.False(result.ShouldHandover);
+        }
+
+        [Fact]
         public void ListReplyWithFailedAcknowledgementKeepsStoredList()
         {
             Sdk.On["GetDMParameter"] = a => "8";

@@ -36,6 +36,11 @@ namespace Common.Tests
 
             Assert.NotEqual("ims-secret", Config["imsPassword"]);
             Assert.Equal("ims-secret", talbetor.ImsPassword);
+
+            // A value of several blocks comes back whole.
+            var longPassword = new string('p', 200);
+            talbetor.ImsPassword = DMSHelper.DecryptString(DMSHelper.EncryptString(longPassword));
+            Assert.Equal(longPassword, talbetor.ImsPassword);
         }
 
         [Fact]

@@ -47,6 +47,15 @@ namespace Lib.Common
                 callback.Invoke(new CallQualityResponse() { Jitter = 0, Delay = 0, Packetloss = Packetloss });
             }
         }
+        /// <summary>
+        /// A copy taken under the set's lock, so a callback may unregister itself during the loop
+        /// and other threads may register or unregister meanwhile.
+        /// </summary>
+        private static List<T> Snapshot<T>(HashSet<T> callbacks)
+        {
+            lock (callbacks) return callbacks.ToList();
+        }
+
         public void InitSDK()
         {
             
@@ -60,7 +69,7 @@ namespace Lib.Common
             System.Threading.ThreadPool.QueueUserWorkItem(e =>
             {
                 LoginCallbackResult response = new MockLoginCallbackResult();
-                foreach (Action<LoginCallbackResult> callback in loginCallbacks)
+                foreach (Action<LoginCallbackResult> callback in Snapshot(loginCallbacks))
                 {
                     callback.Invoke(response);
                 }
@@ -69,12 +78,12 @@ namespace Lib.Common
 
         public void RegisterLoginCallback(Action<LoginCallbackResult> callback)
         {
-            loginCallbacks.Add(callback);
+            lock (loginCallbacks) loginCallbacks.Add(callback);
         }
 
         public void UnregisterLoginCallback(Action<LoginCallbackResult> callback)
         {
-            loginCallbacks.Remove(callback);
+            lock (loginCallbacks) loginCallbacks.Remove(callback);
         }
 
         public bool InitiateCall(string phoneNumber)
@@ -181,7 +190,7 @@ namespace Lib.Common
                 response.Status = LoginCallbackStatus.DISCONNECTED;
                 response.Reason = LoginCallbackReason.SRV_FORCE_LOGOUT;
 
-                foreach (Action<LoginCallbackResult> callback in loginCallbacks)
+                foreach (Action<LoginCallbackResult> callback in Snapshot(loginCallbacks))
                 {
                     callback.Invoke(response);
                 }
@@ -192,7 +201,7 @@ namespace Lib.Common
         {
             System.Threading.ThreadPool.QueueUserWorkItem(e =>
             {
-                foreach (Action<LogStatus> callback in logStatusCallbacks)
+                foreach (Action<LogStatus> callback in Snapshot(logStatusCallbacks))
                 {
                     callback.Invoke(MockBehavior.LogStatusResponse);
                 }
@@ -203,14 +212,14 @@ namespace Lib.Common
         /// </summary>
         public void RegisterLogStatusCallback(Action<LogStatus> callback)
         {
-            logStatusCallbacks.Add(callback);
+            lock (logStatusCallbacks) logStatusCallbacks.Add(callback);
         }
         /// <summary>
         /// Unregister for log package / upload results.
         /// </summary>
         public void UnregisterLogStatusCallback(Action<LogStatus> callback)
         {
-            logStatusCallbacks.Remove(callback);
+            lock (logStatusCallbacks) logStatusCallbacks.Remove(callback);
         }
         public void PostCallStatusToCallbacks(CallStatusResponse status)
         {

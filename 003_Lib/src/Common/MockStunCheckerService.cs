@@ -9,6 +9,7 @@ namespace Lib.Common
         private HashSet<Action<NetworkQuality>> callbacks;
         private Timer stunTimer;
         private Timer delayedStartTimer;
+        private bool stopped;
 
         public MockStunCheckerService()
         {
@@ -34,7 +35,8 @@ namespace Lib.Common
         void DelayedStartStunCheck(object sender, ElapsedEventArgs e)
         {
             SendQualityUpdate();
-            stunTimer.Start();
+            // Under the lock that StopStunChecks takes, so a stop during this handler holds.
+            lock (stunTimer) if (!stopped) stunTimer.Start();
         }
 
         public void RegisterQualityHandler(Action<NetworkQuality> callback)
@@ -49,12 +51,13 @@ namespace Lib.Common
             stunTimer.Stop();
             delayedStartTimer.Stop();
 
+            lock (stunTimer) stopped = false;
             delayedStartTimer.Start();
         }
 
         public void StopStunChecks()
         {
-            stunTimer.Stop();
+            lock (stunTimer) { stopped = true; stunTimer.Stop(); }
             delayedStartTimer.Stop();
         }
 

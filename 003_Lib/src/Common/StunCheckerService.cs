@@ -1,5 +1,6 @@
 using System.Threading;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
@@ -20,8 +21,9 @@ namespace Lib.Common
 		private System.Timers.Timer stunTimer;
 		private System.Timers.Timer delayedStartTimer;
 		private HashSet<Action<NetworkQuality>> callbacks;
-		private Dictionary<Guid, Galvorio.StunCheck> stunChecks;
+		private ConcurrentDictionary<Guid, Galvorio.StunCheck> stunChecks;
 		private DateTime lastStunCheck;
+		private bool stopped;
 
 		/// <summary>
 		/// Defaults used until UpdateDMParameters reads the device-management values. The timeout
@@ -36,7 +38,7 @@ namespace Lib.Common
 		{
 			galvorioSDK = IoC.Current.Resolve<IGalvorioSDK>();
 			callbacks = new HashSet<Action<NetworkQuality>>();
-			stunChecks = new Dictionary<Guid, Galvorio.StunCheck>();
+			stunChecks = new ConcurrentDictionary<Guid, Galvorio.StunCheck>();
 			stunTimer = new System.Timers.Timer();
 			stunTimer.Elapsed += (s, e) => {
                 Logger.Writeline("Firing stun check");
@@ -56,7 +58,8 @@ namespace Lib.Common
 		{
 			UpdateDMParameters();
 			StartStunCheck();
-			stunTimer.Start();
+			// Under the lock that StopStunChecks takes, so a stop during this handler holds.
+			lock (stunTimer) if (!stopped) stunTimer.Start();
 		}
 
 		private void HandleStunCheckFinished(Guid guid)
@@ -87,7 +90,7 @@ namespace Lib.Common
 				}
 
 				if (stillActive && stunChecks.ContainsKey(guid)) {
-					stunChecks.Remove(guid);
+					stunChecks.TryRemove(guid, out _);
 				}
 			}
 		
@@ -135,6 +138,7 @@ namespace Lib.Common
 		{
 			this.stunTimer.Stop();
 			this.delayedStartTimer.Stop();
+			lock (stunTimer) stopped = false;
 			this.delayedStartTimer.Start();
 		}
 
@@ -145,7 +149,7 @@ namespace Lib.Common
             {
                 try {
                     Galvorio.StunCheck check = new Galvorio.StunCheck();
-                    stunChecks.Add(check.Guid, check);
+                    stunChecks.TryAdd(check.Guid, check);
                     check.CalculatePacketLoss(HandleStunCheckFinished);
                 } catch (SocketException) {
                     // A socket failure restarts the whole cycle after the 600 ms delay instead of
@@ -158,7 +162,7 @@ namespace Lib.Common
 
 		public void StopStunChecks()
 		{
-			this.stunTimer.Stop();
+			lock (stunTimer) { stopped = true; this.stunTimer.Stop(); }
 			this.delayedStartTimer.Stop();
 		}
 

@@ -180,9 +180,13 @@ namespace Lib.Common
 
                     //Ask the user to accept the updated terms and conditions.
                     Logger.Writeline("Displaying terms and conditions");
-                    // Set before the dialog is shown, so a parallel check does not queue a second
-                    // prompt.
-                    MustAcceptTermsAndConditions = true;
+                    // Checked and set under a lock before the dialog is shown, so a parallel check
+                    // that passed the first test does not queue a second prompt.
+                    lock (this)
+                    {
+                        if (MustAcceptTermsAndConditions) return;
+                        MustAcceptTermsAndConditions = true;
+                    }
 
                     this.navigator.ShowSingleButtonDialog(this.translator.GetString("backend_termsandconditionsupdated_title"), this.translator.GetString("backend_termsandconditionsupdated_text"), this.translator.GetString("btn_ok"), () =>
                     {

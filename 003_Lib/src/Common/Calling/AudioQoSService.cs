@@ -127,7 +127,6 @@ namespace Lib.Common.Calling
 
             lastJitter = response.Jitter;
             lastDelay = response.Delay;
-            lastPacketLoss = response.Packetloss;
 
             if (response.Jitter > worstJitter)
             {
@@ -146,6 +145,7 @@ namespace Lib.Common.Calling
             if (lastCallStatus != CallStatus.HOLD && !ignoreFirstQosReport)
             {
                 packetlossLog.Add(response.Packetloss);
+                lastPacketLoss = response.Packetloss;
 
                 if (response.Packetloss > worstPacketLoss)
                 {
@@ -194,21 +194,21 @@ namespace Lib.Common.Calling
         }
 
         /// <summary>
-        /// TryParse writes 0 when a parameter is missing or not numeric, so every sample above 0
-        /// then exceeds that threshold.
+        /// A parameter that is missing or not numeric keeps its current threshold.
         /// </summary>
         public void UpdateDMParameters()
         {
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_GOOD_PKTLOSS), out tresholdPacketlossGood);
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_AVERAGE_PKTLOSS), out tresholdPacketlossAverage);
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_GOOD_JITTER), out tresholdJitterGood);
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_AVERAGE_JITTER), out tresholdJitterAverage);
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_GOOD_DELAY), out tresholdDelayGood);
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_AVERAGE_DELAY), out tresholdDelayAverage);
+            int value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_GOOD_PKTLOSS), out value)) tresholdPacketlossGood = value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_AVERAGE_PKTLOSS), out value)) tresholdPacketlossAverage = value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_GOOD_JITTER), out value)) tresholdJitterGood = value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_AVERAGE_JITTER), out value)) tresholdJitterAverage = value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_GOOD_DELAY), out value)) tresholdDelayGood = value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_AVERAGE_DELAY), out value)) tresholdDelayAverage = value;
 
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_HANDOVER_PKTLOSS), out tresholdHandoverPacketloss);
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_HANDOVER_JITTER), out tresholdHandoverJitter);
-            int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_HANDOVER_DELAY), out tresholdHandoverDelay);
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_HANDOVER_PKTLOSS), out value)) tresholdHandoverPacketloss = value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_HANDOVER_JITTER), out value)) tresholdHandoverJitter = value;
+            if (int.TryParse(galvorioSDK.GetDMParameter(Constants.DM_QOS_HANDOVER_DELAY), out value)) tresholdHandoverDelay = value;
         }
 
         public void SetCallback(Action<AudioQoSResult> callback)

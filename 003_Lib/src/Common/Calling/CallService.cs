@@ -692,13 +692,13 @@ namespace Lib.Common.Calling
 
         public void RegisterCallDurationUpdateHandler(Action<int> callback)
         {
-            callDurationCallbacks.Add(callback);
+            lock (callDurationCallbacks) callDurationCallbacks.Add(callback);
             callback(callDuration);
         }
 
         public void UnregisterCallDurationUpdateHandler(Action<int> callback)
         {
-            callDurationCallbacks.Remove(callback);
+            lock (callDurationCallbacks) callDurationCallbacks.Remove(callback);
         }
 
         public void HoldCall()
@@ -722,12 +722,14 @@ namespace Lib.Common.Calling
         }
 
         /// <summary>
-        /// Runs on the timer thread and iterates the live set. Registering a handler during a tick
-        /// can throw.
+        /// Runs on the timer thread over a copy of the set taken under its lock, so handlers may
+        /// register or unregister during a tick.
         /// </summary>
         private void SendCallDurationUpdate()
         {
-            foreach (Action<int> callback in callDurationCallbacks)
+            List<Action<int>> callbacks;
+            lock (callDurationCallbacks) callbacks = callDurationCallbacks.ToList();
+            foreach (Action<int> callback in callbacks)
             {
                 callback(callDuration);
             }

@@ -115,6 +115,8 @@ namespace Lib.Common.Galvorio
 
         private void FinishCalculation() {
 
+            // The last reply and the timer may both get here; the lock lets only one calculate.
+            lock (busyTimer)
             if (!calculating)
             {
                 Packetloss = 100;

@@ -46,7 +46,7 @@ namespace Lib.Common.Helpers
 
     public static class EncryptionHelper {
         public static string EncryptString(string text, string IV, string key) {
-            var aesAlg = new AesCryptoServiceProvider();
+            using var aesAlg = new AesCryptoServiceProvider();
             aesAlg.BlockSize = 128;
             aesAlg.KeySize = 256;
             aesAlg.IV = Encoding.UTF8.GetBytes(IV);
@@ -65,7 +65,7 @@ namespace Lib.Common.Helpers
 
         public static string DecryptString(string text, string IV, string key)
         {
-            var aesAlg = new AesCryptoServiceProvider();
+            using var aesAlg = new AesCryptoServiceProvider();
 
             aesAlg.BlockSize = 128;
             aesAlg.KeySize = 256;
@@ -77,12 +77,12 @@ namespace Lib.Common.Helpers
             var data = Encoding.UTF8.GetBytes(text);
 
             byte[] buffer = Convert.FromBase64String(text);
-            var memoryStream = new MemoryStream(buffer);
+            using var memoryStream = new MemoryStream(buffer);
             using (var encryptor = aesAlg.CreateDecryptor())
             {
-                var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Read);
+                using var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Read);
                 byte[] outputBuffer = new byte[buffer.Length];
-                int readCount = cryptoStream.Read(outputBuffer, 0, outputBuffer.Length);
+                int readCount = cryptoStream.ReadAtLeast(outputBuffer, outputBuffer.Length, false);
                 memoryStream.Close();
                 cryptoStream.Close();
                 return Encoding.UTF8.GetString(outputBuffer, 0, readCount);

@@ -148,10 +148,10 @@ namespace Lib.Common.Provisioning
             var parameters = new Dictionary<string, object>();
             parameters.Add("VOIPDeviceId", VOIPDeviceId);
             parameters.Add("dm_access_token", sessionId);
-            parameters.Add("appVersion", appVersion);
-            parameters.Add("Brand", brand);
-            parameters.Add("Model", model);
-            parameters.Add("osVersion", osVersion);
+            parameters.Add("appVersion", Uri.EscapeDataString(appVersion));
+            parameters.Add("Brand", Uri.EscapeDataString(brand));
+            parameters.Add("Model", Uri.EscapeDataString(model));
+            parameters.Add("osVersion", Uri.EscapeDataString(osVersion));
 
 
             var request = new DMSRequest(HTTPRequestType.POST, DMSRequestType.VoipServiceInfo, parameters);
@@ -364,6 +364,7 @@ namespace Lib.Common.Provisioning
 
                 catch (Exception e)
                 {
+                    (e as WebException)?.Response?.Dispose();
                     result.HttpStatus = ResponseStatus.EXCEPTION;
                     Logger.Writeline("Exception during dms request: " + e.Message + "\n" + e.StackTrace);
                 }

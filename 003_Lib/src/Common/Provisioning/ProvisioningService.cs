@@ -789,7 +789,7 @@ namespace Lib.Common.Provisioning
 
         /// <summary>
         /// Only a single landline is selected automatically; otherwise the current selection is
-        /// kept.
+        /// kept, as its entry in the new list.
         /// </summary>
         void RefreshFixedLandLinesHandler(FixedLandLinesResponse response)
         {
@@ -799,6 +799,10 @@ namespace Lib.Common.Provisioning
                 if (this.fixedLandLines.Count == 1)
                 {
                     this.SelectedLandLine = this.fixedLandLines[0];
+                }
+                else if (this.SelectedLandLine != null)
+                {
+                    this.SelectedLandLine = this.fixedLandLines.Find(l => l.Number == this.SelectedLandLine.Number) ?? this.SelectedLandLine;
                 }
                 this.navigator.HideBusyScreen();
                 // The callback must not be null, since it is called without a check.
