@@ -64,6 +64,7 @@ namespace App.Tests
                 var screen = phone.SignIn("anna", "anna-pass");
                 Assert.Contains("activity: OAuthWebviewActivity", screen);
                 Assert.Contains("dialog:\npopupHeaderTextView TextView \"Error\"", screen);
+                Assert.Contains("okButton Button \"Close\"", screen);
             }
         }
 

@@ -74,8 +74,9 @@ namespace Lib.Droid
 
             serviceConnection = new AndroidBackgroundCallServiceConnection(this);
             // Binding is asynchronous; Binder stays null until the connection callback runs, and
-            // the background methods skip it until then.
-            context.BindService(serviceIntent, serviceConnection, Bind.AutoCreate);
+            // the background methods skip it until then. It is bound through the application, so it
+            // outlives the activity current now.
+            context.ApplicationContext.BindService(serviceIntent, serviceConnection, Bind.AutoCreate);
 
             permissionManager = IoC.Current.Resolve<IPermissionManager>();
         }

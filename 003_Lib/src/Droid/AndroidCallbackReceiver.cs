@@ -37,8 +37,12 @@ namespace Lib.Droid
         public void PostCallbacks(T callbackResult)
         {
             // Iterates over a copy so callbacks may add or remove subscribers while being called
-            // without breaking the loop.
-            var callbacks = this.callbacks.ToList();
+            // without breaking the loop; the copy is taken under the same lock as those changes.
+            List<Action<T>> callbacks;
+            lock (this.callbacks)
+            {
+                callbacks = this.callbacks.ToList();
+            }
 
             foreach(var callback in callbacks)
             {

@@ -127,7 +127,7 @@ namespace Lib.Droid
 			    {
 			        var address = (InetAddress)inetaddresses.NextElement();
 
-			        // Link-local, unique local and addresses starting with 100 are skipped
+			        // Link-local, unique local and carrier (100.64.0.0/10) addresses are skipped
 			        // together with loopback and multicast.
 			        if (address.IsLoopbackAddress || address.IsMulticastAddress || IsPrivateIPv6(IPAddress.Parse(address.HostAddress)))
 			        {
@@ -175,7 +175,7 @@ namespace Lib.Droid
 
         /// <summary>
         /// The first group is taken before the address family is checked; for IPv4 it holds the
-        /// whole dotted address and the result is false.
+        /// whole dotted address, and only a carrier address (100.64.0.0/10) gives true.
         /// </summary>
         public bool IsPrivateIPv6(IPAddress address)
         {
@@ -185,7 +185,9 @@ namespace Lib.Droid
             //Check if this is an IPv6 address or an IPv4 address
             if (address.AddressFamily != AddressFamily.InterNetworkV6)
             {
-                return false;
+                // Do not allow carrier-ip's (100.64.0.0/10) either
+                var bytes = address.GetAddressBytes();
+                return bytes[0] == 100 && (bytes[1] & 0xC0) == 64;
             }
 
             if (address.IsIPv6SiteLocal)

@@ -271,7 +271,7 @@ namespace Lib.Droid
                 {
                     return DecodeStreamSmall(uri, width);
                 }
-                var inputStream = context.ContentResolver.OpenInputStream(uri);
+                using var inputStream = context.ContentResolver.OpenInputStream(uri);
                 if (inputStream == null)
                 {
                     return null;
@@ -298,9 +298,10 @@ namespace Lib.Droid
 
                 var options = new BitmapFactory.Options();
                 // The first pass reads only the image size; the stream is used up by this, so it
-                // is opened again before the real decode.
+                // is closed and opened again before the real decode.
                 options.InJustDecodeBounds = true;
                 BitmapFactory.DecodeStream(inputStream, null, options);
+                inputStream.Close();
                 var scale = 1;
                 // Doubles the scale while the next halving still stays at or above width on both
                 // sides. Example: a 1000x800 image with width 200 gives 2 (400x... still fits)
@@ -315,9 +316,10 @@ namespace Lib.Droid
 
                 Logger.Writeline("Scale is " + scale);
 
-                inputStream = context.ContentResolver.OpenInputStream(uri);
-
-                return BitmapFactory.DecodeStream(inputStream, null, options2);
+                using (inputStream = context.ContentResolver.OpenInputStream(uri))
+                {
+                    return BitmapFactory.DecodeStream(inputStream, null, options2);
+                }
             }
             catch (Java.IO.FileNotFoundException)
             {

@@ -29,8 +29,10 @@ namespace Lib.Droid
 
         public bool HasSimCardPossibility()
         {
-            // True only after HasOperationalSimCard or IsRoaming has fetched the telephony
-            // manager; it does not query the hardware.
+            if (telephonyManager == null)
+                telephonyManager = (TelephonyManager)Application.Context.GetSystemService(global::Android.Content.Context.TelephonyService);
+
+            // True when the platform has a telephony service to hand out.
             if (telephonyManager != null)
                 return true;
 

@@ -16,6 +16,7 @@ namespace Lib.Droid
     public class AndroidNavigator : INavigator
     {
         HashSet<Activity> activities;
+        readonly object activitiesLock = new object();
         Activity context;
         ProgressDialog busyDialog;
         Stack<Dialog> dialogs;
@@ -54,7 +55,10 @@ namespace Lib.Droid
             // The busy screen is not tracked, so FinishAllActivities leaves it alone;
             // HideBusyScreen closes it instead.
             if (context.GetType() != BusyScreen)
-                activities.Add(context);
+            {
+                lock (activitiesLock)
+                    activities.Add(context);
+            }
         }
 
         public void ShowMainApp()
@@ -120,8 +124,8 @@ namespace Lib.Droid
                     titleTextView.Text = titleText.Replace("\n", " ");
                     popupTextView.Text = message;
 
-                    // Pushed right after showing, so the button handlers dismiss the most recent
-                    // dialog, which may not be this one if another opened later.
+                    // Pushed right after showing; each button handler dismisses this dialog, even
+                    // when another opened later.
                     var dialog = new AlertDialog.Builder(context).SetView(layout).Show();
                     dialogs.Push(dialog);
 
@@ -130,7 +134,7 @@ namespace Lib.Droid
                     {
                         positiveAction?.Invoke();
 
-                        DismissFirstDialog();
+                        DismissDialog(dialog);
                     };
 
                     cancelButton.Text = negativeText;
@@ -138,7 +142,7 @@ namespace Lib.Droid
                     {
                         negativeAction?.Invoke();
 
-                        DismissFirstDialog();
+                        DismissDialog(dialog);
                     };
                 }
                 catch (WindowManagerBadTokenException)
@@ -168,8 +172,7 @@ namespace Lib.Droid
                     var titleTextView = layout.FindViewById<TextView>(Resource.Id.popupHeaderTextView);
                     var popupTextView = layout.FindViewById<TextView>(Resource.Id.popupTextView);
                     var okButton = layout.FindViewById<Button>(Resource.Id.okButton);
-                    // The one-button layout is read for a cancel button that is never used, and
-                    // the text argument is never put on the OK button.
+                    // The one-button layout is read for a cancel button that is never used.
                     var cancelButton = layout.FindViewById<Button>(Resource.Id.cancelButton);
 
                     titleTextView.Text = titleText.Replace("\n", " ");
@@ -180,11 +183,12 @@ namespace Lib.Droid
                     var dialog = new AlertDialog.Builder(context).SetView(layout).SetCancelable(false).Show();
                     dialogs.Push(dialog);
 
+                    okButton.Text = text;
                     okButton.Click += delegate
                     {
                         action?.Invoke();
 
-                        DismissFirstDialog();
+                        DismissDialog(dialog);
                     };
                 }
                 catch (WindowManagerBadTokenException)
@@ -316,18 +320,23 @@ namespace Lib.Droid
 
         void FinishAllActivities()
         {
-            foreach (Activity item in activities)
+            // Screens are added from other threads too, so the set is walked and replaced under
+            // the lock that RefreshContext adds under.
+            lock (activitiesLock)
             {
-                if (item.GetType() == LandLineSelectScreen)
-                    Logger.Writeline("FINISHING LANDLINESELECT");
+                foreach (Activity item in activities)
+                {
+                    if (item.GetType() == LandLineSelectScreen)
+                        Logger.Writeline("FINISHING LANDLINESELECT");
 
-                Logger.Writeline("Finishing " + item.GetType().ToString());
-                item.Finish();
+                    Logger.Writeline("Finishing " + item.GetType().ToString());
+                    item.Finish();
+                }
+
+                // A new set is made instead of clearing, so the loop never alters the collection it
+                // walks.
+                activities = new HashSet<Activity>();
             }
-
-            // A new set is made instead of clearing, so the loop never alters the collection it
-            // walks.
-            activities = new HashSet<Activity>();
         }
 
         public void ShowSettingsLoginScreen()
@@ -349,6 +358,16 @@ namespace Lib.Droid
         public void DismissDialog()
         {
             DismissFirstDialog();
+        }
+
+        void DismissDialog(Dialog dialog)
+        {
+            // Popped when it is the newest; an older one is only dismissed, and popped later as a
+            // closed dialog.
+            if (dialogs.Count > 0 && dialogs.Peek() == dialog)
+                DismissFirstDialog();
+            else if (dialog.IsShowing)
+                dialog.Dismiss();
         }
 
         void DismissFirstDialog()

@@ -18,8 +18,8 @@ namespace Lib.Droid
         }
 
         /// <summary>
-        /// Blocks the calling thread for up to the connect timeout, so it should not be called on
-        /// the UI thread.
+        /// Blocks the calling thread for up to the connect and read timeouts, so it should not be
+        /// called on the UI thread.
         /// </summary>
         public override bool CheckInternet()
         {
@@ -28,9 +28,9 @@ namespace Lib.Droid
             try
             {
                 Logger.Writeline("Checking network connection...");
-                // Covers only the connect step, at 9000 ms; reading the response has no timeout
-                // set here.
+                // The connect step and reading the response each wait at most 9000 ms.
                 urlConnection.ConnectTimeout = 9000;
+                urlConnection.ReadTimeout = 9000;
                 // Any failure here (no route, timeout, DNS) is swallowed, so it shows up only as a
                 // false result.
                 urlConnection.Connect();

@@ -67,7 +67,7 @@ namespace Lib.Droid
 
                 mediaPlayer.SetVolume(1f, 1f);
                 // The player is released once playback ends, freeing its native resources.
-                mediaPlayer.Completion += (sender, args) => mediaPlayer.Release(); ;
+                mediaPlayer.Completion += (sender, args) => ((MediaPlayer)sender).Release(); ;
                 mediaPlayer.Start();
             }
             catch (Exception)

@@ -30,9 +30,9 @@ namespace Lib.Droid
                     {
                         NetworkInfo ntwInfo = connManager.GetNetworkInfo(network);
 
-                        // Only a connected Wi-Fi network counts; cellular or disconnected entries
-                        // are skipped.
-                        if (ntwInfo.Type == ConnectivityType.Wifi && ntwInfo.IsConnected == true)
+                        // Only a connected Wi-Fi network counts; cellular, disconnected or vanished
+                        // entries are skipped.
+                        if (ntwInfo != null && ntwInfo.Type == ConnectivityType.Wifi && ntwInfo.IsConnected == true)
                         {
                             WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
                             WifiInfo wifiInfo;
@@ -52,7 +52,7 @@ namespace Lib.Droid
                 }
                 else
                 {
-                    if (connManager.GetNetworkInfo(ConnectivityType.Wifi).IsConnected)
+                    if (connManager.GetNetworkInfo(ConnectivityType.Wifi)?.IsConnected == true)
                     {
                         WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
                         WifiInfo wifiInfo;
@@ -84,7 +84,7 @@ namespace Lib.Droid
                     {
                         NetworkInfo ntwInfo = connManager.GetNetworkInfo(network);
 
-                        if (ntwInfo.Type == ConnectivityType.Wifi && ntwInfo.IsConnected == true)
+                        if (ntwInfo != null && ntwInfo.Type == ConnectivityType.Wifi && ntwInfo.IsConnected == true)
                         {
                             WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
                             WifiInfo wifiInfo;
@@ -99,7 +99,7 @@ namespace Lib.Droid
                 }
                 else
                 {
-                    if (connManager.GetNetworkInfo(ConnectivityType.Wifi).IsConnected)
+                    if (connManager.GetNetworkInfo(ConnectivityType.Wifi)?.IsConnected == true)
                     {
                         WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
                         WifiInfo wifiInfo;

@@ -510,6 +510,9 @@ namespace Android.Runtime
 
         public static IntPtr FindClass(string className) => new JniType(className).PeerReference.Handle;
 
+        // The class handles FindClass gives are one per class here, held for the whole run.
+        public static void DeleteGlobalRef(IntPtr handle) { }
+
         static readonly Dictionary<string, IntPtr> methodIds = new Dictionary<string, IntPtr>();
 
         public static IntPtr GetMethodID(IntPtr jclass, string name, string signature)
