@@ -122,6 +122,25 @@ namespace App.Tests
         }
 
         [Fact]
+        public void J4_LineScreensOpenedBeforeTheLinesAreFetchedShowThemOnceFetched()
+        {
+            using (var phone = new Phone())
+            {
+                phone.Boot();
+                phone.SignIn("anna", "anna-pass");
+                // Opened directly, before the mobile number, both screens have no fixed line to show yet.
+                phone.Do("start UnlinkAppManagementActivity", "start ProvisioningChooseLandLineActivity");
+                // Back from the background, the landline screen fetches the lines, and selects the only one.
+                var screen = phone.Until("row 0:", "background", "foreground");
+                Assert.Contains("row 0: 022000001 | 1 app(s) can still be linked", screen);
+                screen = phone.Do("back", "screen");
+                Assert.Contains("activity: UnlinkAppManagementActivity", screen);
+                Assert.Contains("row 0: Samsung SM-T580 | +32470000001", screen);
+                Assert.DoesNotContain("crash:", phone.Log.ToString());
+            }
+        }
+
+        [Fact]
         public void J5_LinkingConfirmedSendsTheSmsCode()
         {
             using (var phone = new Phone())

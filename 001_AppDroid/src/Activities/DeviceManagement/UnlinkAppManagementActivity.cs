@@ -39,11 +39,18 @@ namespace App.Droid.Activities.DeviceManagement
         protected override void OnResume()
         {
             base.OnResume();
-            // The list is rebuilt on every resume to pick up devices unlinked elsewhere. If no
-            // landline is selected, devicesListView is never found and stays null.
+            // The list is rebuilt on every resume to pick up devices unlinked elsewhere. A screen
+            // opened before a landline was selected is set up once one is.
             if (provisioningService.GetDevicesList() != null)
             {
-                BuildDevicesListView();
+                if (devicesListView == null)
+                {
+                    SetupView();
+                }
+                else
+                {
+                    BuildDevicesListView();
+                }
             }
         }
 

@@ -56,8 +56,8 @@ namespace App.Droid.Activities.Provisioning
 
             this.SetupActionBarLogo();
 
-            // Without landline data the view is never wired, so the buttons and list stay
-            // inactive.
+            // Without landline data the view is wired only once a refresh on restart brings it,
+            // so until then the buttons and list stay inactive.
             if (provisioningService.GetFixedLandLines() != null)
             {
                 SetupView();
@@ -124,15 +124,15 @@ namespace App.Droid.Activities.Provisioning
 
             if (this.previousPosition != selectedPosition)
             {
-                // GetChildAt counts visible rows, so this position matches only while the list is
-                // not scrolled; a null view here throws.
-                var currentSlotTextView = landLineListView.GetChildAt(selectedPosition).FindViewById<TextView>(Resource.Id.landLine_Available);
+                // GetChildAt counts visible rows, so the position is taken from the first visible
+                // one; a previous row scrolled out of sight has no view to recolour.
+                var currentSlotTextView = landLineListView.GetChildAt(selectedPosition - landLineListView.FirstVisiblePosition).FindViewById<TextView>(Resource.Id.landLine_Available);
                 currentSlotTextView.SetTextColor(this.Resources.GetColorStateList(Resource.Color.clr_orange));
 
                 if (this.previousPosition != -1)
                 {
-                    var previousSlotTextView = landLineListView.GetChildAt(previousPosition).FindViewById<TextView>(Resource.Id.landLine_Available);
-                    previousSlotTextView.SetTextColor(this.Resources.GetColorStateList(Resource.Color.primary_text_color));
+                    var previousSlotTextView = landLineListView.GetChildAt(previousPosition - landLineListView.FirstVisiblePosition)?.FindViewById<TextView>(Resource.Id.landLine_Available);
+                    previousSlotTextView?.SetTextColor(this.Resources.GetColorStateList(Resource.Color.primary_text_color));
                 }
 
                 this.previousPosition = selectedPosition;
@@ -176,12 +176,19 @@ namespace App.Droid.Activities.Provisioning
                 restarting = true;
                 Console.WriteLine("Choose landline restart");
                 // The callback may come off the UI thread, so the list is rebuilt via
-                // RunOnUiThread.
+                // RunOnUiThread; a screen created without landline data is set up now.
                 provisioningService.RefreshLandlines(() =>
                 {
                     RunOnUiThread(() =>
                     {
-                        BuildLandLineList();
+                        if (landLineListView == null)
+                        {
+                            SetupView();
+                        }
+                        else
+                        {
+                            BuildLandLineList();
+                        }
                     });
                 });
             }
@@ -199,6 +206,10 @@ namespace App.Droid.Activities.Provisioning
 
         public void BuildLandLineList()
         {
+            // A new list has no highlighted row and no selection, so Select waits for a tap again.
+            previousPosition = -1;
+            selectedLandLineItem = null;
+            selectButton.DisableButton();
             landLineListViewAdapter = new LandLineListViewAdapter(this);
             landLineListView.Adapter = landLineListViewAdapter;
         }

@@ -211,6 +211,9 @@ namespace Android.Widget
         internal override int ChildCount => Children.Count;
 
         public int Count => adapter?.Count ?? 0;
+
+        /// <summary>The position of the first row shown: the rows are shown from the first, nothing scrolls.</summary>
+        public int FirstVisiblePosition => 0;
     }
 }
 
