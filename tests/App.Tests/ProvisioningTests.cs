@@ -229,6 +229,8 @@ namespace App.Tests
             {
                 var screen = ToTerms(phone);
                 Assert.Contains("termsAndConditionsText TextView \"Terms and conditions (version 3).", screen);
+                // Back does not skip the answer the terms ask for.
+                Assert.Contains("activity: ProvisioningTermsAndConditionsActivity", phone.Do("back", "screen"));
                 screen = phone.Do("tap buttonTermsAgree", "screen");
                 Assert.Contains("activity: ProvisioningRegistrationCompleteActivity", screen);
             }

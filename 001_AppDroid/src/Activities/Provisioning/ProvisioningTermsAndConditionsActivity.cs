@@ -105,11 +105,12 @@ namespace App.Droid.Activities.Provisioning
         }
 
         /// <summary>
-        /// While acceptance is required Back does nothing, so the user must agree or disagree.
+        /// While Agree/Disagree is shown (during provisioning, or when acceptance is required) Back
+        /// does nothing, so the user must agree or disagree.
         /// </summary>
         public override void OnBackPressed()
         {
-            if(!termsManager.MustAcceptTermsAndConditions)
+            if(!provisioningService.NeedsProvisioning && !termsManager.MustAcceptTermsAndConditions)
             {
                 base.OnBackPressed();
             }
