@@ -135,6 +135,8 @@ namespace App.Tests
             Assert.Contains("callEditText TextView \"0475 1\"", phone.Run("tap remove_btn", "screen"));
             Assert.Contains("callEditText TextView \"+\"", phone.Run("longtap remove_btn", "longtap bu_zero", "screen"));
             Assert.Contains("callEditText TextView \"+32 470 00 01 00\"", phone.Run("longtap remove_btn", "longtap bu_one", "screen"));
+            // The voicemail number also replaces digits typed before.
+            Assert.Contains("callEditText TextView \"+32 470 00 01 00\"", phone.Run("longtap remove_btn", "tap bu_four", "longtap bu_one", "screen"));
             Assert.Contains("callEditText TextView \"0475 12 34 56\"", phone.Run("start android.intent.action.VIEW tel:+32475123456", "screen"));
         }
 

@@ -108,8 +108,7 @@ namespace App.Droid.Fragments
                 SetupDialButtons();
                 SetupRemoveButton();
                 SetupCallButton();
-                // Called once per inflate; OnDestroy removes only one registration, so a language
-                // change can leave an extra handler registered.
+                // Called once per inflate; the registration of an earlier inflate is replaced.
                 RegisterWifiUpdateHandler();
             }
 
@@ -139,6 +138,7 @@ namespace App.Droid.Fragments
 
         void RegisterWifiUpdateHandler()
         {
+            callService.UnregisterQualityUpdateHandler(HandleNetworkQualityChanged);
             callService.RegisterQualityUpdateHandler(HandleNetworkQualityChanged);
         }
 
@@ -167,11 +167,10 @@ namespace App.Droid.Fragments
             removeButton = currentView.FindViewById<ImageView>(Resource.Id.remove_btn);
 
             callEditText = currentView.FindViewById<TextView>(Resource.Id.callEditText);
-            // TextSize is in pixels here, so this caps maxFontSize only when the layout's pixel
-            // size is smaller than 34.
-            if (callEditText.TextSize < maxFontSize)
+            // TextSize is in pixels, so it is converted to sp before it caps maxFontSize.
+            if (Utilities.LayoutHelper.PixelsToSp(context, callEditText.TextSize) < maxFontSize)
             {
-                maxFontSize = callEditText.TextSize;
+                maxFontSize = Utilities.LayoutHelper.PixelsToSp(context, callEditText.TextSize);
             }
             // Seeds the field from the layout text before the change handler is attached, so no
             // resize runs yet.
@@ -208,7 +207,7 @@ namespace App.Droid.Fragments
             float textSize = maxFontSize;
             callEditText.SetTextSize(Android.Util.ComplexUnitType.Sp, textSize);
             int fittingCharacters = callEditText.Paint.BreakText(text, true, callEditText.Width, null);
-            while (text.Length > fittingCharacters && textSize >= minFontSize + 2f)
+            while (text.Length > fittingCharacters && textSize > minFontSize + 2f)
             {
                 // The current size is read back in pixels and converted to sp, so each step is
                 // relative to what was actually applied.
@@ -344,9 +343,10 @@ namespace App.Droid.Fragments
             string voiceMailNumber = callService.GetVoiceMailNumber();
             if (!String.IsNullOrEmpty(voiceMailNumber))
             {
-                // Drops the "1" that the touch-down already added before the voicemail number
-                // replaces the text.
+                // Drops the "1" that the touch-down already added; the formatter is then cleared
+                // so the voicemail number replaces the text.
                 RemoveLastCharacter();
+                numberFormatter.Clear();
                 EnteredNumber = FormatPhonenumber(voiceMailNumber);
             }
             else
