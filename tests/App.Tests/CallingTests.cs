@@ -207,8 +207,13 @@ namespace App.Tests
             Assert.Matches("durationText TextView \"00:0[1-9]\"", screen);
             phone.Run("tap microphoneButton");
             Assert.True(Sdk.LastCall.Muted);
-            Assert.Contains("statusLabel TextView \"On hold\"", phone.Run("tap holdButton", "screen"));
-            Assert.Contains("statusLabel TextView \"Connected\"", phone.Run("tap holdButton", "screen"));
+            Assert.Contains("holdButton ImageButton src=hold\n", screen);
+            screen = phone.Run("tap holdButton", "screen");
+            Assert.Contains("statusLabel TextView \"On hold\"", screen);
+            Assert.Contains("holdButton ImageButton src=hold_active", screen);
+            screen = phone.Run("tap holdButton", "screen");
+            Assert.Contains("statusLabel TextView \"Connected\"", screen);
+            Assert.Contains("holdButton ImageButton src=hold\n", screen);
             phone.Run("tap speakerButton");
             Assert.Equal(1, Sdk.SpeakerRoute);
             phone.Run("tap speakerButton");

@@ -90,8 +90,7 @@ namespace App.Droid.Activities.MainApplication
             enableKeyPad = true;
             numberRegex = RegexHelper.AllowedExternalKeyboardInputRegex();
 
-            // Static hook so the headset receiver can reach this screen; it keeps pointing here
-            // until another activity replaces it.
+            // Static hook so the headset receiver can reach this screen; OnDestroy lets go of it.
             HeadsetBroadcastReceiver.Activity = this;
 
             SetContentView(Resource.Layout.Call);
@@ -374,7 +373,7 @@ namespace App.Droid.Activities.MainApplication
             // size.
             int charsToShow = dialTextView.Paint.BreakText(text, true, dialTextView.Width, null);
 
-            while (text.Length > charsToShow && newSp >= minFontSize+2)
+            while (text.Length > charsToShow && newSp > minFontSize+2)
             {
                 // TextSize is in pixels, so it is converted back to sp before the next step.
                 newSp = LayoutHelper.PixelsToSp(this, dialTextView.TextSize);
@@ -404,7 +403,7 @@ namespace App.Droid.Activities.MainApplication
 
         private void SetupHoldIndicator()
         {
-            if (callService.IsAbleToHold)
+            if (!callService.IsAbleToHold)
             {
                 holdButton.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.hold_active));
             }
@@ -611,6 +610,10 @@ namespace App.Droid.Activities.MainApplication
         protected override void OnDestroy()
         {
             Cleanup();
+            if (HeadsetBroadcastReceiver.Activity == this)
+            {
+                HeadsetBroadcastReceiver.Activity = null;
+            }
             base.OnDestroy();
         }
         public override bool OnKeyUp([Android.Runtime.GeneratedEnum] Keycode keyCode, KeyEvent e)
