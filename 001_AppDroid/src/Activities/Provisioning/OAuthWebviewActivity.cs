@@ -194,9 +194,9 @@ namespace App.Droid.Activities.Provisioning
         }
 
         /// <summary>
-        /// Runs a synchronous download on the calling thread. Any failure shows an error whose
-        /// close action reloads the sign-in page. A response with neither access token nor error is
-        /// ignored.
+        /// Runs a synchronous download, so it is called off the UI thread; the token or the error
+        /// goes back to the UI thread. Any failure shows an error whose close action reloads the
+        /// sign-in page. A response with neither access token nor error is ignored.
         /// </summary>
         protected void GetTokenFromUrl(string url)
         {
@@ -217,11 +217,11 @@ namespace App.Droid.Activities.Provisioning
                     {
                         token.Error = "Unable to decode salt from JWToken";
                     }
-                    ProcessToken(token);
+                    RunOnUiThread(() => ProcessToken(token));
                 }
             } catch (Exception)
             {
-                ShowGenericError(LoadUrl);
+                RunOnUiThread(() => ShowGenericError(LoadUrl));
             }
 
         }
@@ -256,10 +256,10 @@ namespace App.Droid.Activities.Provisioning
             public override bool ShouldOverrideUrlLoading(WebView view, string url)
             {
                 // Returning true keeps the web view from loading the redirect itself; the code URL
-                // is only fetched by GetTokenFromUrl.
+                // is only fetched by GetTokenFromUrl, on a pool thread.
                 if (url.Contains("code=") && IsAuthorizationServerUrl(url))
                 {
-                    activity.GetTokenFromUrl(url);
+                    System.Threading.ThreadPool.QueueUserWorkItem(x => activity.GetTokenFromUrl(url));
                     return true;
                 }
                 return base.ShouldOverrideUrlLoading(view, url);
