@@ -249,10 +249,11 @@ namespace App.Droid
 		{
 			viewPagerAdapter.ActiveFragment.SearchChanged(e.NewText);
 
-			// An empty query restores the thin close icon; any text tints it white.
+			// An empty query restores the thin close icon, untinted; any text tints it white.
 			if (String.IsNullOrEmpty(e.NewText))
 			{
 				searchCloseButton.SetImageResource(Resource.Drawable.SearchCloseIconThin);
+				searchCloseButton.ClearColorFilter();
 			}
 			else
 			{

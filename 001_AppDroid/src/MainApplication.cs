@@ -82,8 +82,12 @@ namespace App.Droid
 								Logger.Writeline("Found v4 adress: " + inetAddress.HostAddress);
 							}
 
-							IPAddress iPAddress = IPAddress.Parse(inetAddress.HostAddress);
-							ipAdresses.Add(iPAddress);
+							// A scoped address such as "fe80::1%wlan0" may not parse; it is left out.
+							IPAddress iPAddress;
+							if (IPAddress.TryParse(inetAddress.HostAddress, out iPAddress))
+							{
+								ipAdresses.Add(iPAddress);
+							}
 						}
 					}
 				}

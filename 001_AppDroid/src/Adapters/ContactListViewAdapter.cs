@@ -56,16 +56,16 @@ namespace App.Droid.Adapters
         }
 
         /// <summary>
-        /// Filtering is a case-insensitive substring match on the display name. A repeat of the
-        /// last query is skipped, so the first call with null is skipped too. Contacts with no name
-        /// never match.
+        /// Filtering is a case-insensitive substring match on the display name; a null search
+        /// matches every name. A repeat of the last query is skipped, so the first call with null
+        /// is skipped too. Contacts with no name never match.
         /// </summary>
         public void SearchContacts(string search)
         {
             if (search != LastQueryString)
             {
                 filteredContacts = originalContacts
-                      .Where(o => o.DisplayName != null && o.DisplayName.ToLower().Contains(search.ToLower()))
+                      .Where(o => o.DisplayName != null && o.DisplayName.ToLower().Contains((search ?? string.Empty).ToLower()))
                       .ToList();
 
                 contacts = filteredContacts;
@@ -320,8 +320,8 @@ namespace App.Droid.Adapters
                 Contact contact = (Contact)item;
                 var phoneNumbers = contactsProvider.GetPhoneNumbersForContact(contact);
 
-                // Two or more numbers open a chooser popup. Otherwise the first number is dialled,
-                // which assumes the list is never empty.
+                // Two or more numbers open a chooser popup; a single number is dialled, and a
+                // contact without numbers does nothing.
                 if (phoneNumbers.Count >= 2)
                 {
                     AlertDialog.Builder builder = new AlertDialog.Builder(context);
@@ -368,7 +368,7 @@ namespace App.Droid.Adapters
                     popupListView.Adapter = adapter;
                     popupListView.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(OnPhoneItemClick);
                 }
-                else
+                else if (phoneNumbers.Count == 1)
                 {
                     callService.CallNumber(phoneNumbers[0].PhoneNumber);
                 }

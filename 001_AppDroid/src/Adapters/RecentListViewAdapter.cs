@@ -148,14 +148,15 @@ namespace App.Droid.Adapters
 
         private void SetupContactImageView(RecentCallItemViewHolder viewHolder, RecentCall recentCall)
         {
-            // Also runs for calls with no number. The lookup result, including null, is cached, so
-            // a failed lookup is not retried.
-            if (!bitmaps.ContainsKey(recentCall.PhoneNumber))
+            // Also runs for calls with no number, which are cached under the empty number. The
+            // lookup result, including null, is cached, so a failed lookup is not retried.
+            string phoneNumber = recentCall.PhoneNumber ?? string.Empty;
+            if (!bitmaps.ContainsKey(phoneNumber))
             {
-                bitmaps[recentCall.PhoneNumber] = contactsProvider.GetImageForPhoneNumber(recentCall.PhoneNumber);
+                bitmaps[phoneNumber] = contactsProvider.GetImageForPhoneNumber(phoneNumber);
             }
 
-            Bitmap bitmap = bitmaps[recentCall.PhoneNumber];
+            Bitmap bitmap = bitmaps[phoneNumber];
             if (bitmap != null)
             {
                 viewHolder.Photo.SetImageBitmap(bitmap);
