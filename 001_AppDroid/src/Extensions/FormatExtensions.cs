@@ -81,8 +81,9 @@ namespace App.Droid.Extensions
         {
             var dateTimeFormatter = (SimpleDateFormat)Java.Text.DateFormat.GetDateInstance(Java.Text.DateFormat.Short, Locale.Default);
             // Strips each "y" along with the character before it from the locale pattern, so
-            // "dd/MM/yy" becomes "dd/MM".
-            var slashAndYearAtEndRegex = new Regex(@".y|y");
+            // "dd/MM/yy" becomes "dd/MM"; a year that comes first goes with the separators after
+            // it, so "yy/MM/dd" becomes "MM/dd".
+            var slashAndYearAtEndRegex = new Regex(@"^y+\W*|.y|y");
             var patternLocal = dateTimeFormatter.ToLocalizedPattern();
             var pattern = slashAndYearAtEndRegex.Replace(patternLocal, "");
 

@@ -165,15 +165,16 @@ namespace App.Droid.Activities.Provisioning
         /// </summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
+            var focused = CurrentFocus;
             if (phonenumberEditText != null)
             {
                 phonenumberEditText.ClearFocus();
             }
 
             var inputManager = (InputMethodManager)GetSystemService(InputMethodService);
-            if (inputManager != null && CurrentFocus != null)
+            if (inputManager != null && focused != null)
             {
-                inputManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, HideSoftInputFlags.None);
+                inputManager.HideSoftInputFromWindow(focused.WindowToken, HideSoftInputFlags.None);
             }
 
             return base.OnTouchEvent(e);

@@ -232,10 +232,12 @@ namespace App.Droid.Activities.Provisioning
         }
 
         /// <summary>
-        /// Clears focus on all inputs; each field shows its error marks on losing focus.
+        /// Clears focus on all inputs; each field shows its error marks on losing focus. The
+        /// keyboard is hidden from the field that had the focus before.
         /// </summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
+            var focused = this.CurrentFocus;
             if (this.phonenumberEditText != null)
                 this.phonenumberEditText.ClearFocus();
             if (this.usernameEditText != null)
@@ -244,9 +246,9 @@ namespace App.Droid.Activities.Provisioning
                 this.passwordEditText.ClearFocus();
 
             var imm = (Android.Views.InputMethods.InputMethodManager)GetSystemService(Activity.InputMethodService);
-            if(imm != null && this.CurrentFocus != null)
+            if(imm != null && focused != null)
             {
-                imm.HideSoftInputFromWindow(this.CurrentFocus.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
+                imm.HideSoftInputFromWindow(focused.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
             }
 
             return base.OnTouchEvent(e);

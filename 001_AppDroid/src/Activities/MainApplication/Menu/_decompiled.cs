@@ -49,6 +49,8 @@ namespace App.Droid.Activities.MainApplication.Menu
 
 		private bool waitingForQualityCheck;
 
+		private bool destroyed;
+
 		protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
@@ -156,13 +158,17 @@ namespace App.Droid.Activities.MainApplication.Menu
 
 		private void CheckWifiQuality()
 		{
-			// The progress bar is left visible on the login-failure path, because nothing in that
-			// branch hides it.
+			// A screen left while the internet check ran registers nothing.
+			if (destroyed)
+			{
+				return;
+			}
 			progressBar.Visibility = ViewStates.Visible;
 			// The quality check needs a successful SDK login; otherwise the row shows a cross with
 			// a message, and no handler is registered.
 			if (loginService.SDKLoginStatus != LoginCallbackStatus.CONNECTED)
 			{
+				progressBar.Visibility = ViewStates.Invisible;
 				networkQualityImageView.SetImageDrawable(Resources.GetDrawable(2130837620));
 				networkQualityImageView.Visibility = ViewStates.Visible;
 				networkStatus.Text = Resources.GetString(2131231110);
@@ -231,6 +237,7 @@ namespace App.Droid.Activities.MainApplication.Menu
 
 		protected override void OnDestroy()
 		{
+			destroyed = true;
 			callService.UnregisterQualityUpdateHandler(HandleQualityUpdate);
 			base.OnDestroy();
 		}
