@@ -135,6 +135,8 @@ namespace App.Tests
             Assert.Contains("callEditText TextView \"0475 1\"", phone.Run("tap remove_btn", "screen"));
             Assert.Contains("callEditText TextView \"+\"", phone.Run("longtap remove_btn", "longtap bu_zero", "screen"));
             Assert.Contains("callEditText TextView \"+32 470 00 01 00\"", phone.Run("longtap remove_btn", "longtap bu_one", "screen"));
+            // The voicemail number also replaces digits typed before.
+            Assert.Contains("callEditText TextView \"+32 470 00 01 00\"", phone.Run("longtap remove_btn", "tap bu_four", "longtap bu_one", "screen"));
             Assert.Contains("callEditText TextView \"0475 12 34 56\"", phone.Run("start android.intent.action.VIEW tel:+32475123456", "screen"));
         }
 
@@ -205,8 +207,13 @@ namespace App.Tests
             Assert.Matches("durationText TextView \"00:0[1-9]\"", screen);
             phone.Run("tap microphoneButton");
             Assert.True(Sdk.LastCall.Muted);
-            Assert.Contains("statusLabel TextView \"On hold\"", phone.Run("tap holdButton", "screen"));
-            Assert.Contains("statusLabel TextView \"Connected\"", phone.Run("tap holdButton", "screen"));
+            Assert.Contains("holdButton ImageButton src=hold\n", screen);
+            screen = phone.Run("tap holdButton", "screen");
+            Assert.Contains("statusLabel TextView \"On hold\"", screen);
+            Assert.Contains("holdButton ImageButton src=hold_active", screen);
+            screen = phone.Run("tap holdButton", "screen");
+            Assert.Contains("statusLabel TextView \"Connected\"", screen);
+            Assert.Contains("holdButton ImageButton src=hold\n", screen);
             phone.Run("tap speakerButton");
             Assert.Equal(1, Sdk.SpeakerRoute);
             phone.Run("tap speakerButton");
