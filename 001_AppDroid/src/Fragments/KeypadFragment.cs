@@ -168,9 +168,10 @@ namespace App.Droid.Fragments
 
             callEditText = currentView.FindViewById<TextView>(Resource.Id.callEditText);
             // TextSize is in pixels, so it is converted to sp before it caps maxFontSize.
-            if (Utilities.LayoutHelper.PixelsToSp(context, callEditText.TextSize) < maxFontSize)
+            float layoutFontSize = Utilities.LayoutHelper.PixelsToSp(context, callEditText.TextSize);
+            if (layoutFontSize < maxFontSize)
             {
-                maxFontSize = Utilities.LayoutHelper.PixelsToSp(context, callEditText.TextSize);
+                maxFontSize = layoutFontSize;
             }
             // Seeds the field from the layout text before the change handler is attached, so no
             // resize runs yet.

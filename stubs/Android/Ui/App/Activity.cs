@@ -74,7 +74,7 @@ namespace Android.App
 
         internal bool IsFinishing { get; private set; }
 
-        internal bool IsDestroyed => LifeState == State.Destroyed;
+        public bool IsDestroyed => LifeState == State.Destroyed;
 
         internal Window Window => window ?? (window = new Window(this));
 

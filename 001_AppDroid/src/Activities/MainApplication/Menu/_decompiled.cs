@@ -49,8 +49,6 @@ namespace App.Droid.Activities.MainApplication.Menu
 
 		private bool waitingForQualityCheck;
 
-		private bool destroyed;
-
 		protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
@@ -159,7 +157,7 @@ namespace App.Droid.Activities.MainApplication.Menu
 		private void CheckWifiQuality()
 		{
 			// A screen left while the internet check ran registers nothing.
-			if (destroyed)
+			if (IsDestroyed)
 			{
 				return;
 			}
@@ -237,7 +235,6 @@ namespace App.Droid.Activities.MainApplication.Menu
 
 		protected override void OnDestroy()
 		{
-			destroyed = true;
 			callService.UnregisterQualityUpdateHandler(HandleQualityUpdate);
 			base.OnDestroy();
 		}
