@@ -17,8 +17,8 @@ namespace Lib.Common
         private IProvisioningService   provisioningService;
         private INavigator             navigator;
         private IDMSService            dmsService;
-        private IGalvorioSDK             galvorioSDK;
-        private ITalbetorService        talbetorService;
+        private IGalvorioSDK           galvorioSDK;
+        private ITalbetorService       talbetorService;
         private ISettingsManager       settingsmanager;
         private ISpecialNumberManager  specialNumberManager;
         private ITermsManager          termsManager;
@@ -49,8 +49,8 @@ namespace Lib.Common
             provisioningService = IoC.Current.Resolve<IProvisioningService>();
             navigator           = IoC.Current.Resolve<INavigator>();
             dmsService          = IoC.Current.Resolve<IDMSService>();
-            galvorioSDK           = IoC.Current.Resolve<IGalvorioSDK>();
-            talbetorService      = IoC.Current.Resolve<ITalbetorService>();
+            galvorioSDK         = IoC.Current.Resolve<IGalvorioSDK>();
+            talbetorService     = IoC.Current.Resolve<ITalbetorService>();
             specialNumberManager = IoC.Current.Resolve<ISpecialNumberManager>();
             termsManager        = IoC.Current.Resolve<ITermsManager>();
             callservice         = IoC.Current.Resolve<ICallService>();

@@ -67,7 +67,7 @@ namespace Lib.Common
             Galvorio.StunCheck check;
 			if (stunChecks.TryGetValue(guid, out check))
 			{
-                bool stillActive = true;
+                bool finished = true;
 				// Results older than the last reported check are dropped, so a slow check that
 				// finishes late cannot replace a newer rating.
 				if (check.StartedAt > this.lastStunCheck)
@@ -78,7 +78,7 @@ namespace Lib.Common
 						check.CalculatePacketLoss(HandleStunCheckFinished);
                         // The check stays in stunChecks so the second run's callback finds it
                         // again. A second 100% result is then reported as NO_CONNECTION.
-                        stillActive = false;
+                        finished = false;
 					}
 					else
 					{
@@ -89,7 +89,7 @@ namespace Lib.Common
 					}
 				}
 
-				if (stillActive && stunChecks.ContainsKey(guid)) {
+				if (finished && stunChecks.ContainsKey(guid)) {
 					stunChecks.TryRemove(guid, out _);
 				}
 			}

@@ -104,7 +104,7 @@ namespace Lib.Common
             //Keep connecting to to reconnect mechanism can work.
             KeepConnecting = true;
             //Fire off a thread that can safely do the login request.
-System.Threading.ThreadPool.QueueUserWorkItem(e =>
+            System.Threading.ThreadPool.QueueUserWorkItem(e =>
             {
                 // Connect runs on the thread pool, so the caller never waits on the SDK login.
                 Connect();

@@ -202,7 +202,7 @@ namespace App.Droid.Activities.Provisioning
         {
             try {
                 var json = new WebClient().DownloadString(url);
-                var token = OAuthHelper.IsValidDMAccessToken(json);
+                var token = OAuthHelper.ParseDMAccessToken(json);
 
                 if (token != null && (token.DMAccessToken != null || token.Error != null))
                 {

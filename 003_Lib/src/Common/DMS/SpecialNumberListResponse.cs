@@ -6,14 +6,14 @@ namespace Lib.Common.DMS
 {
     using System.Collections.Generic;
 
-/// <summary>
-/// The JSON key is SpecialNumList; the field name alone would not match it.
-/// </summary>
-public class SpecialNumberListResponse : DMSResponse
-{
-    [JsonProperty("SpecialNumList")]
-    public List<SpecialNumber> SpecialNumbers;
-}
+    /// <summary>
+    /// The JSON key is SpecialNumList; the field name alone would not match it.
+    /// </summary>
+    public class SpecialNumberListResponse : DMSResponse
+    {
+        [JsonProperty("SpecialNumList")]
+        public List<SpecialNumber> SpecialNumbers;
+    }
 
 
 

@@ -102,19 +102,19 @@ namespace Lib.Common.DMS
             }
         }
 
-/// <summary>
-/// The version is stored only after a successful save, so a failed update is retried on the next
-/// check.
-/// </summary>
-private void SpecialNumberListUpdated(SpecialNumberResponse response)
-{
-    if (response.Status == ResponseStatus.OK && response.SpecialNumbers != null)
-    {
-        SaveSpecialNumbers(response.SpecialNumbers);
-        // The version is read again at this point rather than passed along, so it reflects the DM
-        // parameter as it stands now.
-        SpecialNumberVersion = galvorioSDK.GetDMParameter(Constants.DM_COMMON_SPNUMBERLISTVERSION);
-    }
- }
+        /// <summary>
+        /// The version is stored only after a successful save, so a failed update is retried on the next
+        /// check.
+        /// </summary>
+        private void SpecialNumberListUpdated(SpecialNumberResponse response)
+        {
+            if (response.Status == ResponseStatus.OK && response.SpecialNumbers != null)
+            {
+                SaveSpecialNumbers(response.SpecialNumbers);
+                // The version is read again at this point rather than passed along, so it reflects the DM
+                // parameter as it stands now.
+                SpecialNumberVersion = galvorioSDK.GetDMParameter(Constants.DM_COMMON_SPNUMBERLISTVERSION);
+            }
+        }
     }
 }

@@ -94,12 +94,12 @@ namespace Lib.Common.Galvorio
             
                 System.Buffer.BlockCopy(receiveBytes, 8, transactionId, 0, transactionId.Length);
 
-                string theString = ByteArrayToString(transactionId);
+                string transactionIdHex = ByteArrayToString(transactionId);
 
-                if (transactionIds.ContainsKey(theString))
+                if (transactionIds.ContainsKey(transactionIdHex))
                 {
                     packetsReceived++;
-                    transactionIds[theString].Received = true;
+                    transactionIds[transactionIdHex].Received = true;
                 }
             }
             catch (Exception)
@@ -125,13 +125,13 @@ namespace Lib.Common.Galvorio
                 if (busyTimer != null && busyTimer.Enabled)
                     busyTimer.Stop();
 
-                Dictionary<string, int> sent = new Dictionary<string, int>();
+                Dictionary<string, int> received = new Dictionary<string, int>();
                 Dictionary<string, int> lost = new Dictionary<string, int>();
                 Dictionary<string, int> loss = new Dictionary<string, int>();
 
                 foreach (string domain in domainsToCheck)
                 {
-                    sent[domain] = 0;
+                    received[domain] = 0;
                     lost[domain] = 0;
                 }
 
@@ -140,7 +140,7 @@ namespace Lib.Common.Galvorio
                     StunPacket val = transactionIds[transactionId];
                     if (val.Received == true)
                     {
-                        sent[val.Domain]++;
+                        received[val.Domain]++;
                     }
                     else
                     {
@@ -150,8 +150,8 @@ namespace Lib.Common.Galvorio
 
                 foreach (string domain in domainsToCheck)
                 {
-                    if ((sent[domain] + lost[domain]) > 0)
-                        loss[domain] = (Int32)(100 - (sent[domain] / (Double)((sent[domain] + lost[domain]))) * 100);
+                    if ((received[domain] + lost[domain]) > 0)
+                        loss[domain] = (Int32)(100 - (received[domain] / (Double)((received[domain] + lost[domain]))) * 100);
                     else
                         loss[domain] = 100;
                     Logger.Writeline("Packetloss to " + domain + " is " + loss[domain]);
@@ -190,7 +190,7 @@ namespace Lib.Common.Galvorio
             System.Buffer.BlockCopy(packet, 0, completePacket, 0, packet.Length);
             System.Buffer.BlockCopy(transactionId, 0, completePacket, packet.Length, transactionId.Length);
 
-            string theString = ByteArrayToString(transactionId);
+            string transactionIdHex = ByteArrayToString(transactionId);
 
             try
             {
@@ -208,7 +208,7 @@ namespace Lib.Common.Galvorio
             {
 
             }
-            return theString;
+            return transactionIdHex;
         }
 
         private string ByteArrayToString(byte[] ba)

@@ -74,13 +74,11 @@ namespace Lib.Common.Helpers
             aesAlg.Mode = CipherMode.CBC;
             aesAlg.Padding = PaddingMode.PKCS7;
 
-            var data = Encoding.UTF8.GetBytes(text);
-
             byte[] buffer = Convert.FromBase64String(text);
             using var memoryStream = new MemoryStream(buffer);
-            using (var encryptor = aesAlg.CreateDecryptor())
+            using (var decryptor = aesAlg.CreateDecryptor())
             {
-                using var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Read);
+                using var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
                 byte[] outputBuffer = new byte[buffer.Length];
                 int readCount = cryptoStream.ReadAtLeast(outputBuffer, outputBuffer.Length, false);
                 memoryStream.Close();

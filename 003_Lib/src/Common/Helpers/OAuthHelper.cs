@@ -6,12 +6,11 @@ namespace Lib.Common.Helpers
 {
     public static class OAuthHelper
     {
-        public static OAuthToken IsValidDMAccessToken(string json)
+        public static OAuthToken ParseDMAccessToken(string json)
         {
             try
             {
-                OAuthToken token = JsonConvert.DeserializeObject<OAuthToken>(json);
-                return token;
+                return JsonConvert.DeserializeObject<OAuthToken>(json);
             }
             catch (Exception)
             {
@@ -24,8 +23,7 @@ namespace Lib.Common.Helpers
             try
             {
                 var jwTokenString = JosePCL.Jwt.Decode(token.DMAccessToken, PublicKey.Load(Settings.Constants.OAuthPublicKey));
-                JWToken jwToken = JsonConvert.DeserializeObject<JWToken>(jwTokenString);
-                return jwToken;
+                return JsonConvert.DeserializeObject<JWToken>(jwTokenString);
            } catch (Exception) {
                 return null;
            }

@@ -141,9 +141,8 @@ namespace Lib.Common.Provisioning
                     result.ErrorCode = response.DMSResponse.GetAcknowledgement().ErrorCode;
                     if (response.DMSResponse.GetAcknowledgement().Result == "SUCCESS") {
                         result.Status = ResponseStatus.SUCCESS;
-                        var r = response.DMSResponse;
                         result.FixedLandLines = new List<FixedLandLine>();
-                        foreach (VOIPServiceEligibilityInfoItem info in r.VOIPServiceEligibilityInfoList)
+                        foreach (VOIPServiceEligibilityInfoItem info in response.DMSResponse.VOIPServiceEligibilityInfoList)
                         {
                             var fixedLand = new FixedLandLine();
                             fixedLand.Number = info.VOIPServiceEligibilityInfo.VOIPServiceEligibilityOnFixedLineInfo.PhoneNumberId;
@@ -360,10 +359,9 @@ namespace Lib.Common.Provisioning
 				result.ErrorDescription = response.DMSResponse.GetAcknowledgement ().ErrorDescription;
 				result.ErrorCode = response.DMSResponse.GetAcknowledgement ().ErrorCode;
 				if (response.DMSResponse.GetAcknowledgement ().Result == "SUCCESS") {
-					var r = response.DMSResponse;
 					// The auth password from the bind reply is kept in a field, because every
 					// later CheckRegisterStatus request sends it.
-					this.authPassword = r.Acknowledgement.AuthPassword;
+					this.authPassword = response.DMSResponse.Acknowledgement.AuthPassword;
 					Logger.Writeline ("Received bindfixednumber authpassword");
 					// The timeout clock starts here, before the first status request, and
 					// HandleCheckRegisterStatusResult measures from this value.
@@ -409,9 +407,8 @@ namespace Lib.Common.Provisioning
 					// credentials. Any other status with SUCCESS, such as PENDING, keeps polling.
 					if ((response.DMSResponse.Acknowledgement.Status == "SUSPEND") || (response.DMSResponse.Acknowledgement.Status == "ACTIVE"))
                     {
-						var r = response.DMSResponse;
-						result.ImsAccount = r.Acknowledgement.imsAccount;
-                        result.ImsPassword = r.Acknowledgement.imsPassword;
+						result.ImsAccount = response.DMSResponse.Acknowledgement.imsAccount;
+                        result.ImsPassword = response.DMSResponse.Acknowledgement.imsPassword;
 						Logger.Writeline("Received imsaccount and password");
 						result.Status = ResponseStatus.SUCCESS;
 						this.linkDeviceCallback (result);
@@ -530,8 +527,7 @@ namespace Lib.Common.Provisioning
                 // Status.
                 if (response.DMSResponse.GetAcknowledgement().Result == "SUCCESS")
                 {
-					var r = response.DMSResponse;
-					result.SpecialNumbers = r.SpecialNumbers;
+					result.SpecialNumbers = response.DMSResponse.SpecialNumbers;
                 }
             }
 
