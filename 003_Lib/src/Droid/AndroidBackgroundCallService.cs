@@ -122,7 +122,7 @@ namespace Lib.Droid
         {
             // From API 21 the small icon is drawn as a silhouette, so a separate alpha icon is
             // used there.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 return Resource.Drawable.logo_alpha;
             else
                 return Resource.Drawable.logo_notification;

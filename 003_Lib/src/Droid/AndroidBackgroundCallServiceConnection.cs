@@ -6,11 +6,11 @@ namespace Lib.Droid
 {
     class AndroidBackgroundCallServiceConnection : Java.Lang.Object, IServiceConnection
     {
-        public AndroidCallService activity;
+        public AndroidCallService callService;
 
-        public AndroidBackgroundCallServiceConnection(AndroidCallService activity)
+        public AndroidBackgroundCallServiceConnection(AndroidCallService callService)
         {
-            this.activity = activity;
+            this.callService = callService;
         }
 
         public void OnServiceConnected(ComponentName name, IBinder service)
@@ -20,7 +20,7 @@ namespace Lib.Droid
             var binder = service as AndroidBackgroundCallService.AndroidBackgroundCallServiceBinder;
             if (binder != null)
             {
-                activity.Binder = binder;
+                callService.Binder = binder;
                 //binder only has one connection in our service. it's fine to set it's value here.
             }
         }

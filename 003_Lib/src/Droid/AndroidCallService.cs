@@ -108,7 +108,7 @@ namespace Lib.Droid
 
             // From API 21 calls go through the telecom package; older versions use the phone app
             // package.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 callIntent.SetPackage("com.android.server.telecom");
             else
                 callIntent.SetPackage("com.android.phone");

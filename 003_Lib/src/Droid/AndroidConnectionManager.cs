@@ -23,7 +23,7 @@ namespace Lib.Droid
 		    // has had time to settle.
 		    captivePortalTimer.Interval = 1500;
 		    captivePortalTimer.AutoReset = false;
-            captivePortalTimer.Elapsed += (object e, ElapsedEventArgs o) => ExecuteCaptivePortalCheck();
+            captivePortalTimer.Elapsed += (object sender, ElapsedEventArgs args) => ExecuteCaptivePortalCheck();
 		}
 
 	    private bool _isBehindCaptivePortal;
@@ -44,7 +44,7 @@ namespace Lib.Droid
             {
                 var connectivityManager = (ConnectivityManager)Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
                 var activeConnection = connectivityManager.ActiveNetworkInfo;
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     var boundForProcess = connectivityManager.BoundNetworkForProcess;
                     // While the process is bound to a network, only a Wi-Fi active connection
@@ -150,7 +150,7 @@ namespace Lib.Droid
         public void SetWifiOnlyAllowed()
         {
             // Android: http://developer.android.com/training/basics/network-ops/managing.html
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 var connectivityManager = (ConnectivityManager)Application.Context.GetSystemService(Android.Content.Context.ConnectivityService);
                 foreach (Network network in connectivityManager.GetAllNetworks())
@@ -167,7 +167,7 @@ namespace Lib.Droid
         public void SetAllNetworksAllowed()
         {
             // Android: http://developer.android.com/training/basics/network-ops/managing.html
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 (Application.Context.GetSystemService(Android.Content.Context.ConnectivityService) as ConnectivityManager).BindProcessToNetwork(null);
             }

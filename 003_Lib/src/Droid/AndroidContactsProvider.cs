@@ -38,7 +38,7 @@ namespace Lib.Droid
 
         public AndroidContactsProvider()
         {
-            context = (Context)IoC.Current.Resolve<Context>();
+            context = IoC.Current.Resolve<Context>();
             permissionManager = IoC.Current.Resolve<Permissions.IPermissionManager>();
             databaseManager = IoC.Current.Resolve<IDatabaseManager>();
         }
@@ -623,9 +623,9 @@ namespace Lib.Droid
 
                             var cPhone = new ContactPhoneNumber();
                             cPhone.PhoneNumber = phoneNumber;
-                            // Type 0 is the custom type, whose text is in the Label column; other
-                            // types use the platform's localized type name.
-                            if (phoneType == 0)
+                            // The custom type's text is in the Label column; other types use the
+                            // platform's localized type name.
+                            if (phoneType == (int)PhoneDataKind.Custom)
                             {
                                 cPhone.Label = cursor.GetString(cursor.GetColumnIndex(ContactsContract.CommonDataKinds.Phone.InterfaceConsts.Label));
                             }

@@ -101,12 +101,12 @@ namespace Lib.Droid
 		/// </summary>
 		private string GetPemLocation()
 		{
-			string str = "/data/data/" + context.PackageName + "/conf/rootcert.pem";
+			string defaultPem = "/data/data/" + context.PackageName + "/conf/rootcert.pem";
 			try
 			{
-				if (File.Exists(str))
+				if (File.Exists(defaultPem))
 				{
-					return str;
+					return defaultPem;
 				}
 				string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 				// If PackageName does not occur in folderPath, idx is -1 and the Substring start
@@ -122,7 +122,7 @@ namespace Lib.Droid
 			{
 				
 			}
-			return str;
+			return defaultPem;
 		}
 
 		public void InitUserAgent()
@@ -135,9 +135,9 @@ namespace Lib.Droid
 		public void DisplayMyPhonenumber(bool enabled)
 		{
 			// The flag is inverted: enabled sends "0", disabled sends "1".
-			string str = enabled ? "0" : "1";
-			Logger.Writeline("Setting switch to " + str);
-			CallApi.SetConfig(64, 65535, str);
+			string value = enabled ? "0" : "1";
+			Logger.Writeline("Setting switch to " + value);
+			CallApi.SetConfig(64, 65535, value);
 		}
 
         public void Login(string countryCode, string username, string password)

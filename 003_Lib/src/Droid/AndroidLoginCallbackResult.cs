@@ -14,24 +14,24 @@ namespace Lib.Droid
 
         public AndroidLoginCallbackResult(Intent intent)
         {
-            int intExtra1 = intent.GetIntExtra("new_status", -1);
-            int intExtra2 = intent.GetIntExtra("reason", -1);
+            int newStatus = intent.GetIntExtra("new_status", -1);
+            int reason = intent.GetIntExtra("reason", -1);
             // Any other status value leaves Status at the enum's default value.
-            if (2 == intExtra1)
+            if (2 == newStatus)
             {
                 Status = LoginCallbackStatus.DISCONNECTED;
             }
-            else if (1 == intExtra1)
+            else if (1 == newStatus)
             {
                 Status = LoginCallbackStatus.CONNECTED;
             }
-            else if (3 == intExtra1)
+            else if (3 == newStatus)
             {
                 Status = LoginCallbackStatus.CONNECTING;
             }
             // Reason codes without a case, for example 4, leave Reason at its default rather than
             // UNKNOWN. Code 6 is mapped explicitly to UNKNOWN.
-            switch (intExtra2)
+            switch (reason)
             {
                 case -1:
                     this.Reason = LoginCallbackReason.NULL;

@@ -21,11 +21,11 @@ namespace Lib.Droid
             var BodyTerms = string.Empty;
             // The file name depends on the language, e.g. language "en" gives termsen.txt in the
             // personal folder.
-            var directory = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "terms" + language + ".txt");
-            bool exists = File.Exists(directory);
+            var termsPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "terms" + language + ".txt");
+            bool exists = File.Exists(termsPath);
             if (exists)
             {
-                BodyTerms = File.ReadAllText(directory);
+                BodyTerms = File.ReadAllText(termsPath);
                 return BodyTerms;
             }
             else
@@ -33,7 +33,7 @@ namespace Lib.Droid
                 BodyTerms = GetInitialTermsAndConditionsVersion(language);
                 try
                 {
-                    File.WriteAllText(directory, BodyTerms);
+                    File.WriteAllText(termsPath, BodyTerms);
                 }
                 catch (Exception ex)
                 {
@@ -48,10 +48,10 @@ namespace Lib.Droid
         /// </summary>
         protected override bool WriteTermsToDisk(string terms, string language)
         {
-            var directory = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "terms" + language + ".txt");
+            var termsPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "terms" + language + ".txt");
             try
             {
-                File.WriteAllText(directory, terms);
+                File.WriteAllText(termsPath, terms);
                 return true;
             }
             catch (Exception ex)

@@ -21,7 +21,7 @@ namespace Lib.Droid
                 ConnectivityManager connManager = (ConnectivityManager)Application.Context.GetSystemService(Context.ConnectivityService);
                 // API 23 and later look through all networks. Older versions use the Wi-Fi
                 // network-type lookup, which is deprecated on newer platforms.
-                if((int)Build.VERSION.SdkInt >= 23)
+                if(Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
 
                     Android.Net.Network[] networks = connManager.GetAllNetworks();
@@ -35,8 +35,7 @@ namespace Lib.Droid
                         if (ntwInfo != null && ntwInfo.Type == ConnectivityType.Wifi && ntwInfo.IsConnected == true)
                         {
                             WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
-                            WifiInfo wifiInfo;
-                            wifiInfo = wifiManager.ConnectionInfo;
+                            WifiInfo wifiInfo = wifiManager.ConnectionInfo;
                             if (wifiInfo != null)
                             {
                                 if (!string.IsNullOrEmpty(wifiInfo.SSID))
@@ -55,8 +54,7 @@ namespace Lib.Droid
                     if (connManager.GetNetworkInfo(ConnectivityType.Wifi)?.IsConnected == true)
                     {
                         WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
-                        WifiInfo wifiInfo;
-                        wifiInfo = wifiManager.ConnectionInfo;
+                        WifiInfo wifiInfo = wifiManager.ConnectionInfo;
                         if (wifiInfo != null)
                         {
                             if (!string.IsNullOrEmpty(wifiInfo.SSID))
@@ -76,7 +74,7 @@ namespace Lib.Droid
             get
             {
                 ConnectivityManager connManager = (ConnectivityManager)Application.Context.GetSystemService(Context.ConnectivityService);
-                if((int)Build.VERSION.SdkInt >= 23)
+                if(Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     Android.Net.Network[] networks = connManager.GetAllNetworks();
 
@@ -87,8 +85,7 @@ namespace Lib.Droid
                         if (ntwInfo != null && ntwInfo.Type == ConnectivityType.Wifi && ntwInfo.IsConnected == true)
                         {
                             WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
-                            WifiInfo wifiInfo;
-                            wifiInfo = wifiManager.ConnectionInfo;
+                            WifiInfo wifiInfo = wifiManager.ConnectionInfo;
                             if (wifiInfo != null)
                             {
                                 // RSSI is in dBm and normally negative, e.g. -60.
@@ -102,8 +99,7 @@ namespace Lib.Droid
                     if (connManager.GetNetworkInfo(ConnectivityType.Wifi)?.IsConnected == true)
                     {
                         WifiManager wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
-                        WifiInfo wifiInfo;
-                        wifiInfo = wifiManager.ConnectionInfo;
+                        WifiInfo wifiInfo = wifiManager.ConnectionInfo;
                         if (wifiInfo != null)
                         {
                             return wifiInfo.Rssi;

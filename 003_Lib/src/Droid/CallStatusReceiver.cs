@@ -20,15 +20,13 @@ namespace Lib.Droid
                 return; 
 
 			CallStatusResponse statusResponse = new CallStatusResponse();
-			statusResponse.SipCause = (int)callSession.SipCause;
-			statusResponse.SipStatus = (int)callSession.SipStatusCode;
+			statusResponse.SipCause = callSession.SipCause;
+			statusResponse.SipStatus = callSession.SipStatusCode;
 			// A missing extra defaults to 0, which maps to IDLE.
 			int newStatusInt = intent.GetIntExtra("new_status", 0);
 			int oldStatusInt = intent.GetIntExtra("old_status", 0);
-			var newStatus = MapStatusToEnum(newStatusInt);
-			var oldStatus = MapStatusToEnum(oldStatusInt);
-			statusResponse.CurrentStatus = newStatus;
-			statusResponse.PreviousStatus = oldStatus;
+			statusResponse.CurrentStatus = MapStatusToEnum(newStatusInt);
+			statusResponse.PreviousStatus = MapStatusToEnum(oldStatusInt);
 
 			PostCallbacks(statusResponse);
 		}

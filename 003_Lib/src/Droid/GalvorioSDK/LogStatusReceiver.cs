@@ -10,10 +10,10 @@ namespace Lib.Droid.GalvorioSDK
     {
         public override void OnReceive(Context context, Android.Content.Intent intent)
         {
-            int intExtra = intent.GetIntExtra("upload_result", -1);
+            int uploadResult = intent.GetIntExtra("upload_result", -1);
             // This initial value is always overwritten by the switch.
             LogStatus status = LogStatus.FAILED;
-            switch (intExtra)
+            switch (uploadResult)
             {
                 case 1:
                     status = LogStatus.FAILED;
