@@ -14,9 +14,9 @@ namespace Java.Interop {
 
 		static Type Lookup (string[] mappings, string javaType)
 		{
-			var n = TypeManager.LookupTypeMapping (mappings, javaType);
+			var managedType = TypeManager.LookupTypeMapping (mappings, javaType);
 			// Returns null when the Java type has no mapping, so callers must check for it.
-			return n == null ? null : Type.GetType (n);
+			return managedType == null ? null : Type.GetType (managedType);
 		}
 	}
 }

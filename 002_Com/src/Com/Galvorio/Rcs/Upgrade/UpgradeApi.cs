@@ -57,7 +57,7 @@ namespace Com.Galvorio.Rcs.Upgrade {
 
 		public static unsafe bool CheckingStatus {
 			// Metadata.xml XPath method reference: path="/api/package[@name='com.galvorio.rcs.upgrade']/class[@name='UpgradeApi']/method[@name='getCheckingStatus' and count(parameter)=0]"
-			[Register ("getCheckingStatus", "()Z", "GetGetCheckingStatusHandler")]
+			[Register ("getCheckingStatus", "()Z", "")]
 			get {
 				// Static call on the Java class, so no instance or Init call is needed by this
 				// binding itself to read the value.
