@@ -303,8 +303,8 @@ namespace App.Droid
 			// The adapter tracks the active fragment from page events and then calls PageSwitched.
 			viewPager.PageSelected += viewPagerAdapter.OnPageSelected;
 
-			AndroidSupport.Design.Widget.TabLayout ActionBarViewPager = FindViewById<AndroidSupport.Design.Widget.TabLayout>(Resource.Id.viewPagerTabs);
-			ActionBarViewPager.SetupWithViewPager(viewPager);
+			AndroidSupport.Design.Widget.TabLayout viewPagerTabs = FindViewById<AndroidSupport.Design.Widget.TabLayout>(Resource.Id.viewPagerTabs);
+			viewPagerTabs.SetupWithViewPager(viewPager);
 
 			var tabDrawables = new[]
 			{
@@ -316,7 +316,7 @@ namespace App.Droid
 
 			// Assumes the tab count from the pager equals four, matching both the fragment array
 			// and tabDrawables.
-			for (int i = 0; i < ActionBarViewPager.TabCount; i++)
+			for (int i = 0; i < viewPagerTabs.TabCount; i++)
 			{
 				Fragments[i].TabView = AndroidViews.LayoutInflater.From(this).Inflate(Resource.Layout.TabHeader, null);
 				Fragments[i].IconView = Fragments[i].TabView.FindViewById<AndroidWidgets.ImageView>(Resource.Id.TabHeaderIcon);
@@ -324,7 +324,7 @@ namespace App.Droid
 				Fragments[i].ActiveColor = Resources.GetColor(Resource.Color.TalbetorPrimaryRed);
 				Fragments[i].InactiveColor = Resources.GetColor(Resource.Color.TalbetorPrimaryGray);
 
-				ActionBarViewPager.GetTabAt(i).SetCustomView(Fragments[i].TabView);
+				viewPagerTabs.GetTabAt(i).SetCustomView(Fragments[i].TabView);
 			}
 
 			// The keypad tab never shows a notification badge, and the keypad starts as the active

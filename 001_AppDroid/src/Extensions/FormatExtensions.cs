@@ -68,8 +68,7 @@ namespace App.Droid.Extensions
         static string FormatDateInToShortDateString(Date javaDate)
         {
             var dateTimeFormatter = Java.Text.DateFormat.GetDateInstance(Java.Text.DateFormat.Short, Locale.Default);
-            var dateString = dateTimeFormatter.Format(javaDate);
-            return dateString;
+            return dateTimeFormatter.Format(javaDate);
         }
 
         /// <summary>
@@ -88,8 +87,7 @@ namespace App.Droid.Extensions
             var pattern = slashAndYearAtEndRegex.Replace(patternLocal, "");
 
             dateTimeFormatter.ApplyPattern(pattern);
-            var dateString = dateTimeFormatter.Format(javaDate);
-            return dateString;
+            return dateTimeFormatter.Format(javaDate);
         }
 
         static string FormatDateInToTimeString(Date date)

@@ -24,7 +24,7 @@ namespace App.Droid.Fragments
     public class KeypadFragment : ViewPagerFragment
     {
         TextView callEditText;
-        int xml;
+        int layoutId;
         ImageView removeButton;
         ICallService callService;
         ImageView callButton;
@@ -80,7 +80,7 @@ namespace App.Droid.Fragments
         {
             base.OnRealAttach(activity);
             (activity as MainActivity).Fragments[0] = this;
-            xml = Resource.Layout.KeypadTab;
+            layoutId = Resource.Layout.KeypadTab;
             callService = IoC.Current.Resolve<ICallService>();
 
             dialButtons = new List<RelativeLayout>();
@@ -101,7 +101,7 @@ namespace App.Droid.Fragments
             if (currentView == null || talbetorService.Language != Language)
             {
                 Language = talbetorService.Language;
-                currentView = inflater.Inflate(xml, container, false);
+                currentView = inflater.Inflate(layoutId, container, false);
 
                 SetupPreCallIndicatorView();
                 SetupView();
@@ -362,7 +362,7 @@ namespace App.Droid.Fragments
         {
             // Long-pressing 0 replaces the "0" added on touch-down with "+".
             RemoveLastCharacter();
-            EnteredNumber = numberFormatter.InputDigit(Convert.ToChar("+"));
+            EnteredNumber = numberFormatter.InputDigit('+');
         }
 
         void RemoveButton_Click(object sender, EventArgs e)
@@ -413,7 +413,7 @@ namespace App.Droid.Fragments
             // Only one of 0-9, *, + or # gets into the formatter; other keys are ignored.
             if(numberRegex.Match(character.ToString()).Success)
             {
-                EnteredNumber = numberFormatter.InputDigit(Convert.ToChar(character));
+                EnteredNumber = numberFormatter.InputDigit(character);
             }
         }
 

@@ -65,7 +65,7 @@ namespace App.Droid.Activities.Provisioning
             CookieManager.Instance.SetAcceptCookie(true);
             // Third-party cookie control exists only from API 21, so older devices keep their
             // default.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 CookieManager.Instance.SetAcceptThirdPartyCookies(Webview, true);
             }

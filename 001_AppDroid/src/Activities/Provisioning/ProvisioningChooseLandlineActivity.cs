@@ -120,13 +120,11 @@ namespace App.Droid.Activities.Provisioning
 
         private void ChangeAvailableSlotTextViewColor(int position)
         {
-            var selectedPosition = position;
-
-            if (this.previousPosition != selectedPosition)
+            if (this.previousPosition != position)
             {
                 // GetChildAt counts visible rows, so the position is taken from the first visible
                 // one; a previous row scrolled out of sight has no view to recolour.
-                var currentSlotTextView = landLineListView.GetChildAt(selectedPosition - landLineListView.FirstVisiblePosition).FindViewById<TextView>(Resource.Id.landLine_Available);
+                var currentSlotTextView = landLineListView.GetChildAt(position - landLineListView.FirstVisiblePosition).FindViewById<TextView>(Resource.Id.landLine_Available);
                 currentSlotTextView.SetTextColor(this.Resources.GetColorStateList(Resource.Color.clr_orange));
 
                 if (this.previousPosition != -1)
@@ -135,7 +133,7 @@ namespace App.Droid.Activities.Provisioning
                     previousSlotTextView?.SetTextColor(this.Resources.GetColorStateList(Resource.Color.primary_text_color));
                 }
 
-                this.previousPosition = selectedPosition;
+                this.previousPosition = position;
             }
         }
 

@@ -67,8 +67,6 @@ namespace App.Droid.Activities.Provisioning
 
             SetupView();
 
-            var telephonyManager = (TelephonyManager)GetSystemService(Context.TelephonyService);
-
             // Formats as the user types using Belgian numbering rules, regardless of the device's
             // region.
             numberFormatter = PhoneNumberUtil.Instance.GetAsYouTypeFormatter("BE");
@@ -261,13 +259,13 @@ namespace App.Droid.Activities.Provisioning
 
                 // Formatting that inserted spaces moves the cursor right by the number of added
                 // characters.
-                var added2 = enteredPhoneNumber.Length > oldlength;
+                var newCharsAdded = enteredPhoneNumber.Length > oldlength;
 
                 if (added || removed)
                 {
                     phonenumberEditText.SetSelection(phonenumberEditText.Text.Length);
                 }
-                else if (added2)
+                else if (newCharsAdded)
                 {
                     phonenumberEditText.SetSelection(cursorPosition + (enteredPhoneNumber.Length - oldlength));
                 }

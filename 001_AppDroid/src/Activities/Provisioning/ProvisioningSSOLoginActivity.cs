@@ -81,7 +81,6 @@ namespace App.Droid.Activities.Provisioning
             this.SetContentView(Resource.Layout.ProvisioningSSOLogin);
 
             this.SetupView();
-            var manager = (TelephonyManager)base.GetSystemService(Context.TelephonyService);
             // The formatter is created after SetupView, so text change events raised during
             // SetupView find it null; the layout preset text must not trigger formatting.
             numberFormatter = libphonenumber.PhoneNumberUtil.Instance.GetAsYouTypeFormatter("BE");
@@ -310,20 +309,20 @@ namespace App.Droid.Activities.Provisioning
             if (this.phonenumberEditText.Text != enteredPhoneNumber)
             {
                 var oldInput = this.phonenumberEditText.Text;
-                var newCharAddedAtEnd = true;
                 var deletionAtEnd = true;
+                var newCharAddedAtEnd = true;
                 var oldTextLength = this.phonenumberEditText.Text.Length;
                 if (this.enteredPhoneNumber.Length > 0)
                 {
                     // True when the new text equals the old one minus its last character, that is,
                     // the last character was removed.
-                    newCharAddedAtEnd = this.enteredPhoneNumber.Substring(0, this.enteredPhoneNumber.Length - 1).Equals(this.phonenumberEditText.Text);
+                    deletionAtEnd = this.enteredPhoneNumber.Substring(0, this.enteredPhoneNumber.Length - 1).Equals(this.phonenumberEditText.Text);
                 }
 
                 if (this.phonenumberEditText.Text.Length > 0)
                 {
                     // True when the new text is the old one plus one character at the end.
-                    deletionAtEnd = this.phonenumberEditText.Text.Substring(0, this.phonenumberEditText.Text.Length - 1).Equals(this.enteredPhoneNumber);
+                    newCharAddedAtEnd = this.phonenumberEditText.Text.Substring(0, this.phonenumberEditText.Text.Length - 1).Equals(this.enteredPhoneNumber);
                 }
 
 
@@ -360,7 +359,7 @@ namespace App.Droid.Activities.Provisioning
 
 
                 // An edit at the end keeps the cursor at the end.
-                if (deletionAtEnd || newCharAddedAtEnd)
+                if (newCharAddedAtEnd || deletionAtEnd)
                 {
                     this.phonenumberEditText.SetSelection(this.phonenumberEditText.Text.Length);
                 }

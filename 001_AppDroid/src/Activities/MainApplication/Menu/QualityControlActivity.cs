@@ -3,7 +3,6 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using App.Droid.Activities.Provisioning;
 using App.Droid.Activities.Shared;
 using App.Droid.Utilities;
 using Lib.Common;
@@ -56,7 +55,7 @@ namespace App.Droid.Activities.MainApplication.Menu
 			callService = IoC.Current.Resolve<ICallService>();
 			connectionManager = IoC.Current.Resolve<IConnectionManager>();
 			loginService = IoC.Current.Resolve<ITMSLoginService>();
-			SetContentView(2130968618);
+			SetContentView(Resource.Layout.QualityControl);
 			this.SetupActionBarLogo();
 			SetupView();
 			CheckWifi();
@@ -64,18 +63,18 @@ namespace App.Droid.Activities.MainApplication.Menu
 
 		private void SetupView()
 		{
-			progressBar = FindViewById<ProgressBar>(2131362042);
-			internetProgressbar = FindViewById<ProgressBar>(2131362036);
-			wifiConnectionImageView = FindViewById<ImageView>(2131362032);
-			internetAccessImageView = FindViewById<ImageView>(2131362038);
-			networkQualityImageView = FindViewById<ImageView>(2131362044);
-			internetView = FindViewById<RelativeLayout>(2131362035);
-			networkView = FindViewById<RelativeLayout>(2131362041);
-			networkStatus = FindViewById<TextView>(2131362046);
-			wifiStatus = FindViewById<TextView>(2131362034);
-			internetConnectionStatus = FindViewById<TextView>(2131362040);
-			internetSeperator = FindViewById<View>(2131362039);
-			networkSeperator = FindViewById<View>(2131362045);
+			progressBar = FindViewById<ProgressBar>(Resource.Id.networkProgressbar);
+			internetProgressbar = FindViewById<ProgressBar>(Resource.Id.internetProgressbar);
+			wifiConnectionImageView = FindViewById<ImageView>(Resource.Id.wifiConnectionImageView);
+			internetAccessImageView = FindViewById<ImageView>(Resource.Id.internetAccessImageView);
+			networkQualityImageView = FindViewById<ImageView>(Resource.Id.networkQualityImageView);
+			internetView = FindViewById<RelativeLayout>(Resource.Id.internetView);
+			networkView = FindViewById<RelativeLayout>(Resource.Id.networkView);
+			networkStatus = FindViewById<TextView>(Resource.Id.networkStatus);
+			wifiStatus = FindViewById<TextView>(Resource.Id.wifiStatus);
+			internetConnectionStatus = FindViewById<TextView>(Resource.Id.internetConnectionStatus);
+			internetSeperator = FindViewById<View>(Resource.Id.internetSeperator);
+			networkSeperator = FindViewById<View>(Resource.Id.networkSeperator);
 
 			// Every row after Wi-Fi starts hidden, and each row is only revealed when the step
 			// before it passes.
@@ -93,7 +92,7 @@ namespace App.Droid.Activities.MainApplication.Menu
 		{
 			if (settingsManager.HasWifi())
 			{
-				wifiConnectionImageView.SetImageDrawable(Resources.GetDrawable(2130837626));
+				wifiConnectionImageView.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.quality_pass));
 				internetView.Visibility = ViewStates.Visible;
 				internetProgressbar.Visibility = ViewStates.Visible;
 				wifiStatus.Visibility = ViewStates.Invisible;
@@ -105,9 +104,9 @@ namespace App.Droid.Activities.MainApplication.Menu
 
 			// Without Wi-Fi the chain stops here; the internet and quality rows stay hidden as set
 			// up in SetupView.
-			wifiConnectionImageView.SetImageDrawable(Resources.GetDrawable(2130837620));
+			wifiConnectionImageView.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.quality_fail));
 			wifiStatus.Animation = Animations.FadeIn(1000L);
-			wifiStatus.Text = Resources.GetString(2131230827);
+			wifiStatus.Text = Resources.GetString(Resource.String.qualitycontrol_no_connection);
 			wifiStatus.Visibility = ViewStates.Visible;
 			internetSeperator.Visibility = ViewStates.Invisible;
 			networkSeperator.Visibility = ViewStates.Invisible;
@@ -121,7 +120,7 @@ namespace App.Droid.Activities.MainApplication.Menu
 			{
 				RunOnUiThread(() =>
 				{
-					internetAccessImageView.SetImageDrawable(Resources.GetDrawable(2130837626));
+					internetAccessImageView.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.quality_pass));
 					internetAccessImageView.Visibility = ViewStates.Visible;
 					networkView.Animation = Animations.FadeIn(1000L);
 					networkView.Visibility = ViewStates.Visible;
@@ -137,17 +136,17 @@ namespace App.Droid.Activities.MainApplication.Menu
 			RunOnUiThread(() =>
 			{
 				internetProgressbar.Visibility = ViewStates.Invisible;
-				internetAccessImageView.SetImageDrawable(Resources.GetDrawable(2130837620));
+				internetAccessImageView.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.quality_fail));
 				internetAccessImageView.Visibility = ViewStates.Visible;
 				// When both tests fail, the captive-portal message takes priority over the generic
 				// no-connection message.
 				if (connectionManager.IsBehindCaptivePortal)
 				{
-					internetConnectionStatus.Text = Resources.GetString(2131230844);
+					internetConnectionStatus.Text = Resources.GetString(Resource.String.qualitycontrol_captive_portal);
 				}
 				else
 				{
-					internetConnectionStatus.Text = Resources.GetString(2131230827);
+					internetConnectionStatus.Text = Resources.GetString(Resource.String.qualitycontrol_no_connection);
 				}
 				internetConnectionStatus.Animation = Animations.FadeIn(1000L);
 				internetConnectionStatus.Visibility = ViewStates.Visible;
@@ -167,9 +166,9 @@ namespace App.Droid.Activities.MainApplication.Menu
 			if (loginService.SDKLoginStatus != LoginCallbackStatus.CONNECTED)
 			{
 				progressBar.Visibility = ViewStates.Invisible;
-				networkQualityImageView.SetImageDrawable(Resources.GetDrawable(2130837620));
+				networkQualityImageView.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.quality_fail));
 				networkQualityImageView.Visibility = ViewStates.Visible;
-				networkStatus.Text = Resources.GetString(2131231110);
+				networkStatus.Text = Resources.GetString(Resource.String.qualitycontrol_not_logged_in);
 				networkStatus.Animation = Animations.FadeIn(1000L);
 				networkStatus.Visibility = ViewStates.Visible;
 				return;
@@ -204,20 +203,20 @@ namespace App.Droid.Activities.MainApplication.Menu
 				switch (quality)
 				{
 					case NetworkQuality.BAD:
-						drawableId = 2130837620;
-						messageId = 2131231000;
+						drawableId = Resource.Drawable.quality_fail;
+						messageId = Resource.String.qualitycontrol_quality_bad;
 						break;
 					case NetworkQuality.UDP_BLOCKED:
-						drawableId = 2130837620;
-						messageId = 2131231016;
+						drawableId = Resource.Drawable.quality_fail;
+						messageId = Resource.String.qualitycontrol_quality_poor;
 						break;
 					case NetworkQuality.MEDIOCRE:
-						drawableId = 2130837620;
-						messageId = 2131230817;
+						drawableId = Resource.Drawable.quality_fail;
+						messageId = Resource.String.qualitycontrol_quality_average;
 						break;
 					case NetworkQuality.GOOD:
-						drawableId = 2130837626;
-						messageId = 2131230959;
+						drawableId = Resource.Drawable.quality_pass;
+						messageId = Resource.String.qualitycontrol_quality_good;
 						break;
 					// Any other value leaves the spinner hidden and the row unchanged, and since
 					// the flag is already cleared no later update fills it in.
@@ -237,39 +236,6 @@ namespace App.Droid.Activities.MainApplication.Menu
 		{
 			callService.UnregisterQualityUpdateHandler(HandleQualityUpdate);
 			base.OnDestroy();
-		}
-	}
-	[Activity]
-	public class SettingsActivity : BaseActivity
-	{
-		private ISettingsManager settingsManager;
-
-		protected override void OnCreate(Bundle bundle)
-		{
-			base.OnCreate(bundle);
-			SetContentView(2130968623);
-			this.SetupActionBarLogo();
-			SetupActivity();
-		}
-
-		private void SetupActivity()
-		{
-			settingsManager = IoC.Current.Resolve<ISettingsManager>();
-
-			Switch displayNumberSwitch = FindViewById<Switch>(2131362076);
-			displayNumberSwitch.Checked = settingsManager.DisplayMyNumber;
-			// Each toggle writes straight back to settings whenever it changes, with no save step;
-			// the initial Checked value is assigned before the handler is attached so that setting
-			// it does not write back.
-			displayNumberSwitch.CheckedChange += (s, e) => settingsManager.DisplayMyNumber = e.IsChecked;
-
-			Switch evaluateQualitySwitch = FindViewById<Switch>(2131362080);
-			evaluateQualitySwitch.Checked = settingsManager.EvaluateCallQuality;
-			evaluateQualitySwitch.CheckedChange += (s, e) => settingsManager.EvaluateCallQuality = e.IsChecked;
-
-			FindViewById<TextView>(2131362084).Text = settingsManager.PhoneNumber;
-			// This row opens account sign-in.
-			FindViewById<RelativeLayout>(2131361990).Click += (a, c) => StartActivity(typeof(OAuthWebviewActivity));
 		}
 	}
 }
