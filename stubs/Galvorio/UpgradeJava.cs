@@ -1,5 +1,5 @@
 // Stand-in for the Java side of the VoIP SDK's com.galvorio.rcs.upgrade.UpgradeApi and UpgradeInfo, the classes
-// 002_Com binds: their methods are registered with the Android stand-in's JNI routing (JavaSide). The upgrade
+// Com binds: their methods are registered with the Android stand-in's JNI routing (JavaSide). The upgrade
 // server's answer comes from the data file's "sdk.upgrade": {result: none|optional|forced|timeout, version,
 // description, url}; it arrives as com.galvorio.rcs.upgrade.CHECK_RESULT (check_result 0 no new version,
 // 1 timeout) or com.galvorio.rcs.upgrade.NEW_VERSION (upgrade_info).

@@ -1,4 +1,4 @@
-// Stand-in for Android.Views.SurfaceView (named by 002_Com's ConfWindowParams, used by no caller).
+// Stand-in for Android.Views.SurfaceView (named by Com's ConfWindowParams, used by no caller).
 // TODO(ui): move into Ui/Views if the UI half wants it there (then delete this file).
 using System;
 using Android.Content;

@@ -1,4 +1,4 @@
-// Stand-in for the VoIP SDK's com.galvorio.rcs.common.PeerInfo, named by 002_Com's ConfParticipant (which nobody calls).
+// Stand-in for the VoIP SDK's com.galvorio.rcs.common.PeerInfo, named by Com's ConfParticipant (which nobody calls).
 using System;
 using Android.Runtime;
 
