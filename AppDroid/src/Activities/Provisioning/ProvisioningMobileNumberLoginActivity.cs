@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
 using Android.Support.V4.Content.Res;
-using Android.Telephony;
 using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;

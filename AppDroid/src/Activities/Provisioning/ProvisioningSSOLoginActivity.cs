@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Graphics;
 using Android.Net;
 using Android.OS;
-using Android.Telephony;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
